@@ -1,0 +1,36 @@
+using UnityEngine;
+
+/// <summary>
+/// Base for visualization parts; the lifecycle hooks do nothing until a subclass overrides them.
+/// </summary>
+public class ApplicationVisualization : MonoBehaviour
+{
+	#region UNITY_INHERITANCE
+	#endregion
+	#region PUBLIC_INTERFACE
+	public virtual void Initialize()
+	{
+	}
+
+	public virtual void Reset()
+	{
+	}
+
+	public virtual void Dispose()
+	{
+	}
+
+	public virtual void Activate()
+	{
+		// Activation only toggles the game object; overrides should call base to keep that.
+		this.gameObject.SetActive( true );
+	}
+
+	public virtual void Deactivate()
+	{
+		this.gameObject.SetActive( false );
+	}
+	#endregion
+	#region IMPLEMENTATION
+	#endregion
+}
