@@ -15,6 +15,7 @@ public class OculusMatchmakingManager
     private ulong roomID;
 
     public event Action<ulong> OnRemoteUserAdded, OnLeaveMatch;
+    public event Action<Room> OnRoomUpdate = delegate { };
 
     public virtual void Initialize()
     {
@@ -77,6 +78,7 @@ public class OculusMatchmakingManager
             HandleError(msg);
             return;
         }
+        OnRoomUpdate(msg.Data);
 
         // Every user other than the local one raises OnRemoteUserAdded; room updates can raise it
         // again for the same user, so handlers must tolerate repeats.
@@ -104,6 +106,7 @@ public class OculusMatchmakingManager
         // Updates for other rooms are ignored.
         if (msg.Data.ID != roomID)
             return;
+        OnRoomUpdate(msg.Data);
 
         foreach (User user in msg.Data.Users)
         {

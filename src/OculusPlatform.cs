@@ -79,6 +79,7 @@ public class OculusPlatform : MonoBehaviour
         P2P.Initialize();
         voipManager.Initialize();
         matchmakingManager.Initialize();
+        matchmakingManager.OnRoomUpdate += room => { if (OnRoomUpdateNotification != null) OnRoomUpdateNotification(room); };
 
         // Setup callbacks
         users.OnGetLoggedInUser += HandleGetLoggedInUser;
