@@ -7,12 +7,12 @@ using UnityEngine.UI;
 
 public static partial class SceneBuilder
 {
-    // Unity's "UI" layer: buttons and sliders sit on it, where the gaze input module casts.
+    // Unity's "UI" layer, which the gaze controls are on.
     internal const int UILayer = 5;
 
-    // The menu rig stands behind the board, seen from the default seat along its +Z, so the
-    // windows never stand between the player and the board.
-    static readonly Vector3 GuiRigOffset = new Vector3(0f, 1.0f, 0.7f);
+    // The menu rig stands over the table and turns to face the player; the module sits beyond
+    // the board (+Z, away from the player), so the windows never stand between player and board.
+    static readonly Vector3 GuiRigOffset = new Vector3(0f, 1.0f, 0f);
 
     static readonly Vector3 ButtonSize = new Vector3(0.2f, 0.06f, 0.02f);
 
@@ -22,7 +22,7 @@ public static partial class SceneBuilder
 
         // The module's parent is the rig that GUIModule turns toward the player.
         Transform rig = Node("ChessGUIRig").transform;
-        ChessGUI gui = Node("ChessGUI", rig).AddComponent<ChessGUI>();
+        ChessGUI gui = Node("ChessGUI", rig, new Vector3(0f, 0f, 0.5f)).AddComponent<ChessGUI>();
         Transform g = gui.transform;
 
         // Dialogs and modals, above the board and a little nearer the player than the blades.
@@ -48,12 +48,14 @@ public static partial class SceneBuilder
             ("PreviousButton", avatars.OnPreviousButtonPressed), ("NextButton", avatars.OnNextButtonPressed),
             ("CancelButton", avatars.OnCancelButtonPressed), ("ConfirmButton", avatars.OnConfirmButtonPressed));
 
-        // Blade menu: a row of tabs over the chess, main, social and move-history blades.
-        BladeMenuTabs tabs = Window<BladeMenuTabs>(g, "BladeMenuTabs", new Vector3(-0.8f, 0.1f, 0f), true);
-        BladeMenuMTChess chess = Window<BladeMenuMTChess>(tabs.transform, "BladeMenuMTChess", Vector3.zero);
-        BladeMenuMain main = Window<BladeMenuMain>(tabs.transform, "BladeMenuMain", Vector3.zero);
-        BladeMenuSocial social = Window<BladeMenuSocial>(tabs.transform, "BladeMenuSocial", Vector3.zero);
-        BladeMenuMoveHistory history = Window<BladeMenuMoveHistory>(tabs.transform, "BladeMenuMoveHistory", Vector3.zero);
+        // Blade menu: tab buttons over the chess, main, social and move-history blades. The blades
+        // start visible, since a window hidden in GUIWindow.Initialize finds no children after it;
+        // the tabs hide all but the start tab when the module activates.
+        BladeMenuTabs tabs = Window<BladeMenuTabs>(g, "BladeMenuTabs", new Vector3(-0.7f, 0.1f, 0f), true);
+        BladeMenuMTChess chess = Window<BladeMenuMTChess>(tabs.transform, "BladeMenuMTChess", Vector3.zero, true);
+        BladeMenuMain main = Window<BladeMenuMain>(tabs.transform, "BladeMenuMain", Vector3.zero, true);
+        BladeMenuSocial social = Window<BladeMenuSocial>(tabs.transform, "BladeMenuSocial", Vector3.zero, true);
+        BladeMenuMoveHistory history = Window<BladeMenuMoveHistory>(tabs.transform, "BladeMenuMoveHistory", Vector3.zero, true);
         tabs.bladeMenus = new GUIWindow[] { chess, main, social, history };
         tabs.tabButtons = Buttons(tabs.transform, 0.35f,
             ("ChessTabButton", null), ("MainTabButton", null), ("SocialTabButton", null), ("MoveHistoryTabButton", null));
@@ -91,8 +93,7 @@ public static partial class SceneBuilder
         chess.randomMatchMakerPopup = randomPopup;
 
         // The banner shown when a game against the AI begins.
-        BeginAIChessGameText begin = Node("BeginAIChessGameText", rig).AddComponent<BeginAIChessGameText>();
-        begin.transform.localPosition = new Vector3(0f, 0.6f, 0f);
+        BeginAIChessGameText begin = Node("BeginAIChessGameText", g, new Vector3(0f, 0.6f, 0f)).AddComponent<BeginAIChessGameText>();
         begin.particleEffect = Node("Particles", begin.transform);
         begin.beginGameText = MakeText(begin.transform, "Text", "Let the game begin!").gameObject;
         begin.particleEffect.SetActive(false);
@@ -169,7 +170,7 @@ public static partial class SceneBuilder
         history.switchSideButtonObject = b[3];
 
         // Baseboard under the blades: the menu button hides and restores the windows.
-        BladeMenuBaseboard baseboard = Window<BladeMenuBaseboard>(g, "BladeMenuBaseboard", new Vector3(-0.8f, -0.45f, 0f), true);
+        BladeMenuBaseboard baseboard = Window<BladeMenuBaseboard>(g, "BladeMenuBaseboard", new Vector3(-0.7f, -0.45f, 0f), true);
         b = Buttons(baseboard.transform, 0f, ("MenuButton", baseboard.OnMenuButtonPressed), ("VoiceButton", showSocial));
         baseboard.menuButtonObject = b[0];
         baseboard.voiceButtonObject = b[1];

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using VRStandardAssets.Utils;
@@ -41,10 +42,7 @@ public static partial class SceneBuilder
         BuildDecor();
 
         BuildGui();
-        if (chessUI.chessGUIModule == null)
-        {
-            chessUI.chessGUIModule = Object.FindObjectOfType<ChessGUI>();
-        }
+        chessUI.chessGUIModule = Object.FindObjectOfType<ChessGUI>();
     }
 
     internal static GameObject Node(string name, Transform parent = null)
@@ -119,10 +117,12 @@ public static partial class SceneBuilder
 
         Transform menus = Node("DeveloperMenus", null, TableCentre + new Vector3(-1f, 1.2f, 0f)).transform;
         Transform devMenu = Node("Menu_Developer", menus).transform;
-        MakeButton(devMenu, "UserInfoButton", developerUI.ShowUserInfo);
-        MakeButton(devMenu, "FriendsListButton", developerUI.ShowFriendsList);
-        MakeButton(devMenu, "RoomInfoButton", developerUI.ShowRoomInfo);
-        MakeButton(devMenu, "ConnectionInfoButton", developerUI.ShowConnectionInfo);
+        UnityAction[] shows = { developerUI.ShowUserInfo, developerUI.ShowFriendsList, developerUI.ShowRoomInfo, developerUI.ShowConnectionInfo };
+        string[] buttons = { "UserInfoButton", "FriendsListButton", "RoomInfoButton", "ConnectionInfoButton" };
+        for (int i = 0; i < shows.Length; i++)
+        {
+            MakeButton(devMenu, buttons[i], shows[i]).transform.localPosition = new Vector3(0f, -0.08f * i, 0f);
+        }
         foreach (string menu in new[] { "Menu_UserInfo", "Menu_RoomInfo", "Menu_ConnectionInfo" })
         {
             MakeText(Node(menu, menus).transform, "InfoText");
@@ -131,7 +131,7 @@ public static partial class SceneBuilder
         listBox.gameObject.AddComponent<UIUserListBox>();
         for (int i = 0; i < 4; i++)
         {
-            Transform item = Node("UserListBoxItem" + i, listBox).transform;
+            Transform item = Node("UserListBoxItem" + i, listBox, new Vector3(0f, -0.08f * i, 0f)).transform;
             item.gameObject.AddComponent<UIUserListBoxItem>();
             MakeText(item, "OculusID");
             MakeButton(item, "ConnectButton", null);
@@ -142,7 +142,7 @@ public static partial class SceneBuilder
     {
         GameObject rig = Node("CameraRig", null, TableCentre + new Vector3(0f, HeightY[0], -0.7f));
         GameObject cam = Node("MainCamera", rig.transform);
-        Set(cam, "tag", "MainCamera");
+        cam.tag = "MainCamera";
         cam.AddComponent<Camera>();
         cam.AddComponent<Skybox>().material = Asset<Material>("Skybox_Default");
         cam.AddComponent<VRCameraFade>();

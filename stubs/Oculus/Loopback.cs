@@ -447,24 +447,21 @@ namespace Oculus.Platform
         }
 
         // The friends, Online when the friend's program answers on its port (asked off the main thread).
+        // Presence is asked of each friend's program on the spot, so replies keep the order of requests.
         internal Request<UserList> Friends()
         {
-            var request = new Request<UserList>();
-            Task.Run(() =>
+            var users = new List<User>();
+            foreach (Entry friend in me.friends.Select(Find).Where(e => e != null))
             {
-                var users = new List<User>();
-                foreach (Entry friend in me.friends.Select(Find).Where(e => e != null))
+                Conn conn = Dial(friend.id);
+                if (conn != null)
                 {
-                    Conn conn = Dial(friend.id);
-                    if (conn != null)
-                    {
-                        Drop(conn);
-                    }
-                    users.Add(UserOf(friend, conn != null ? UserPresenceStatus.Online : UserPresenceStatus.Offline));
+                    Drop(conn);
                 }
-                request.Answer(new UserList(users));
-            });
-            return request;
+                users.Add(UserOf(friend, conn != null ? UserPresenceStatus.Online : UserPresenceStatus.Offline));
+            }
+            Debug.Log("Oculus platform: friends " + string.Join(", ", users.Select(u => u.OculusID + " (" + u.PresenceStatus + ")")));
+            return new Request<UserList>().Answer(new UserList(users));
         }
 
         // Matchmaking without a server: while queued, ask each user with a higher id "queued in this

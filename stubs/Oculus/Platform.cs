@@ -26,8 +26,11 @@ namespace Oculus.Platform
 
         static Entitlements() => Player.Resetting += () => entitledForTests = false;
 
-        public static Request IsUserEntitledToApplication() =>
-            new Request().Done(entitledForTests ? null : "not entitled");
+        public static Request IsUserEntitledToApplication()
+        {
+            Debug.Log("Oculus platform: user " + Loopback.Current.me.oculusID + (entitledForTests ? " is" : " is not") + " entitled to the application");
+            return new Request().Done(entitledForTests ? null : "not entitled");
+        }
     }
 
     public static class Users
@@ -39,8 +42,11 @@ namespace Oculus.Platform
                 : new Request<User>().Answer(Loopback.UserOf(entry, UserPresenceStatus.Unknown));
         }
 
-        public static Request<User> GetLoggedInUser() =>
-            new Request<User>().Answer(Loopback.UserOf(Loopback.Current.me, UserPresenceStatus.Online));
+        public static Request<User> GetLoggedInUser()
+        {
+            Debug.Log("Oculus platform: logged-in user " + Loopback.Current.me.oculusID);
+            return new Request<User>().Answer(Loopback.UserOf(Loopback.Current.me, UserPresenceStatus.Online));
+        }
 
         public static Request<UserList> GetLoggedInUserFriends() => Loopback.Current.Friends();
 

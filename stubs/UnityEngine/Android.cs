@@ -85,8 +85,10 @@ namespace UnityEngine
             switch (className + "." + methodName)
             {
                 case "android.app.Activity.getFilesDir":
+                    // The app's folder holds files/ and lib/ (native libraries), as on the device.
                     string files = Path.Combine(Player.DataPath, "files");
                     Directory.CreateDirectory(files);
+                    Directory.CreateDirectory(Path.Combine(Player.DataPath, "lib"));
                     return Wrap(files, "java.io.File");
                 case "android.app.Activity.getAssets":
                     return Wrap(null, "android.content.res.AssetManager");

@@ -121,6 +121,8 @@ namespace UnityEngine
             assetBundle = AssetBundle.Load(url, out string message);
             if (message != null)
                 Fail(message);
+            else
+                Debug.Log("AssetBundle: loaded " + url);
         }
 
         internal string url { get; }

@@ -41,6 +41,7 @@ namespace UnityEngine
         public static void Load()
         {
             loaded = true;
+            Debug.Log("Player: Awake and OnEnable for the scene's " + objects.Count + " objects");
             foreach (GameObject go in objects.ToArray())
                 foreach (Component c in go.components.ToArray())
                     Refresh(c);
@@ -58,6 +59,8 @@ namespace UnityEngine
                 foreach (Component c in go.components)
                     if (c.live)
                         live.Add(c);
+            if (Time.frame == 1)
+                Debug.Log("Player: first frame, Start for " + live.Count + " components");
             foreach (Component c in live)
             {
                 if (c.live && !c.started)
