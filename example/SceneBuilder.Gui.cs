@@ -60,6 +60,12 @@ public static partial class SceneBuilder
         tabs.tabButtons = Buttons(tabs.transform, 0.35f,
             ("ChessTabButton", null), ("MainTabButton", null), ("SocialTabButton", null), ("MoveHistoryTabButton", null));
         UnityAction showSocial = () => tabs.SelectTab(2);
+        string[] tips = { "Chess", "Settings", "Friends", "Moves" };
+        for (int i = 0; i < tips.Length; i++)
+        {
+            // The tab's name shows above it while it is looked at.
+            tabs.tabButtons[i].GetComponent<VRGazeTargetUI>().toolTip = At(MakeText(tabs.tabButtons[i].transform, "ToolTip", tips[i]), 0f, 1.2f).gameObject;
+        }
 
         // Chess blade.
         b = Buttons(chess.transform, 0.2f,
@@ -233,7 +239,7 @@ public static partial class SceneBuilder
         {
             button.onClick.AddListener(onClick);
         }
-        go.AddComponent<VRGazeTargetUI>();
+        go.AddComponent<VRGazeTargetUI>().gazePopOutAmount = 0.01f;
         return button;
     }
 

@@ -116,6 +116,8 @@ public static partial class SceneBuilder
         main.RPGTablePrefab = rpgTable;
 
         Transform menus = Node("DeveloperMenus", null, TableCentre + new Vector3(-1f, 1.2f, 0f)).transform;
+        // The developer menus and the camera's reticle canvas are the game UI that F1 hides.
+        menus.gameObject.AddComponent<GameUI>();
         Transform devMenu = Node("Menu_Developer", menus).transform;
         UnityAction[] shows = { developerUI.ShowUserInfo, developerUI.ShowFriendsList, developerUI.ShowRoomInfo, developerUI.ShowConnectionInfo };
         string[] buttons = { "UserInfoButton", "FriendsListButton", "RoomInfoButton", "ConnectionInfoButton" };
@@ -150,6 +152,7 @@ public static partial class SceneBuilder
 
         GameObject ui = Node("CameraCanvas", cam.transform, new Vector3(0f, 0f, 0.5f));
         Canvas canvas = ui.AddComponent<Canvas>();
+        ui.AddComponent<GameUI>();
         Set(cam.AddComponent<VRCameraUI>(), "m_Canvas", canvas);
         Image selection = Node("SelectionBar", ui.transform).AddComponent<Image>();
         Reticle reticle = Node("Reticle", ui.transform).AddComponent<Reticle>();

@@ -182,6 +182,7 @@ public class ChessUI : MonoBehaviour
 	public void GameStarted()
 	{
 		chessGUIModule.GameStarted();
+		chessVisualization.SetPlayersColor(userColor);
 	}
 
 	public bool IsSquareOccupiedByPlayer(int square)

@@ -208,6 +208,10 @@ public class ChessVisualization : MonoBehaviour {
         return chessPiece;
     }
 
+    public void SetPlayersColor(ChessConstants.PieceColor color) {
+        playersColor = color;
+    }
+
     public void DisableSelection() {
         chessboard.SetSelectable(false);
     }
