@@ -10,19 +10,17 @@ using Xunit;
 namespace Tests
 {
     // Debian's Stockfish placed as the streaming asset the Android game ships (the README's setup);
-    // the scene's InstallStockfish copies it to ChessEngineUCI.StockfishPath at start. The engine
-    // classes are internal to the game's assembly, so they are reached by name.
+    // the scene's InstallStockfish copies it to ChessEngineUCI.StockfishPath at start.
     public class StockfishTests : IDisposable
     {
         const string Debian = "/usr/games/stockfish";
         const int BundledSize = 587616; // InstallStockfish's expected size: the bundled build's
         const UnixFileMode Mode0744 = UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute
             | UnixFileMode.GroupRead | UnixFileMode.OtherRead;
-        static readonly Type EngineType = typeof(StockfishAI).Assembly.GetType("ChessEngineUCI");
 
         readonly TextWriter console = Console.Out;
         readonly StringWriter log = new StringWriter();
-        Component engine;
+        ChessEngineUCI engine;
         string data;
 
         public StockfishTests()
@@ -35,7 +33,7 @@ namespace Tests
         {
             if (engine != null)
             {
-                Call("Close");
+                engine.Close();
             }
             Console.SetOut(console);
             Directory.Delete(data, true);
@@ -50,7 +48,7 @@ namespace Tests
             }
         }
 
-        static string StockfishPath => (string)EngineType.GetProperty("StockfishPath").GetValue(null);
+        static string StockfishPath => ChessEngineUCI.StockfishPath;
 
         string DataWithEngineAsset()
         {
@@ -66,15 +64,10 @@ namespace Tests
         }
 
         // The engine component beside the given one, as the Android scene would carry it.
-        Component AddEngine(GameObject go)
+        ChessEngineUCI AddEngine(GameObject go)
         {
-            engine = (Component)typeof(GameObject).GetMethod("AddComponent").MakeGenericMethod(EngineType).Invoke(go, null);
+            engine = go.AddComponent<ChessEngineUCI>();
             return engine;
-        }
-
-        object Call(string method, params object[] args)
-        {
-            return EngineType.GetMethod(method, args.Select(a => a.GetType()).ToArray()).Invoke(engine, args);
         }
 
         // Frames go on (at real time) while the engine process answers.
@@ -91,9 +84,9 @@ namespace Tests
 
         string Reply()
         {
-            object[] args = { null };
-            Until(() => (bool)EngineType.GetMethod("GetMove").Invoke(engine, args));
-            return (string)args[0];
+            string move = null;
+            Until(() => engine.GetMove(out move));
+            return move;
         }
 
         // True when the moves ("e2e4", ...) are legal one after the other from the starting
@@ -178,24 +171,24 @@ namespace Tests
         {
             Scene.Start(DataWithEngineAsset());
             AddEngine(new GameObject("Stockfish"));
-            Call("Initialize");
-            Process process = Process.GetProcessById(((Process)EngineType.GetField("EngineProc", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(engine)).Id);
-            Until(() => (bool)Call("IsReady"));
+            engine.Initialize();
+            Process process = Process.GetProcessById(((Process)typeof(ChessEngineUCI).GetField("EngineProc", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(engine)).Id);
+            Until(() => engine.IsReady());
 
-            Call("Request", "e2e4");
+            engine.Request("e2e4");
             Assert.True(Legal("e2e4", Reply()));
-            Call("TakeBackMoves", 1);
-            Call("Request");
+            engine.TakeBackMoves(1);
+            engine.Request();
             Assert.True(Legal("e2e4", Reply()));
 
             // Black to move in the move list; after the reset, white to move from the start.
-            Call("TakeBackMoves", 1);
-            Call("Reset");
-            Until(() => (bool)Call("IsReady"));
-            Call("Request", 5, 1);
+            engine.TakeBackMoves(1);
+            engine.Reset();
+            Until(() => engine.IsReady());
+            engine.Request(5, 1);
             Assert.True(Legal(Reply()));
 
-            Call("Close");
+            engine.Close();
             Assert.True(process.WaitForExit(5000));
         }
 
@@ -206,7 +199,7 @@ namespace Tests
         {
             Scene.Start(DataWithEngineAsset());
             GameObject go = new GameObject("StockfishAI");
-            SetField(AddEngine(go), "logOutput", true);
+            AddEngine(go).logOutput = true;
             StockfishAI ai = go.AddComponent<StockfishAI>();
             ai.Initialize();
             ai.SetDifficulty(12f);
@@ -215,7 +208,7 @@ namespace Tests
             Assert.Equal((4, 20, 8, 2, 10), (ai.skillLevel, ai.randomPercent, ai.multiPV, ai.searchDepth, ai.searchTime));
 
             ai.Activate();
-            Until(() => (bool)Call("IsReady"));
+            Until(() => engine.IsReady());
             Assert.Contains("Stockfish in >> setoption name multiPV value 8", Log());
             Assert.Contains("Stockfish in >> setoption name Skill Level value 4", Log());
 

@@ -487,7 +487,7 @@ namespace Oculus.Platform
                 foreach (Entry other in directory.Where(e => e.id > me.id))
                 {
                     ulong roomID = (me.id << 32) | (other.id & 0xFFFFFFFF);
-                    if (!Ask(other.id, BitConverter.GetBytes(roomID).Concat(Encoding.UTF8.GetBytes(pool)).ToArray()))
+                    if (!Ask(other.id, mine, BitConverter.GetBytes(roomID).Concat(Encoding.UTF8.GetBytes(pool)).ToArray()))
                     {
                         continue;
                     }
@@ -521,7 +521,8 @@ namespace Oculus.Platform
             }
         }
 
-        bool Ask(ulong peer, byte[] question)
+        // A search left while dialling (which can take a while) does not ask, as a yes takes the peer out of its queue.
+        bool Ask(ulong peer, int mine, byte[] question)
         {
             Conn conn = Dial(peer);
             if (conn == null)
@@ -531,7 +532,7 @@ namespace Oculus.Platform
             try
             {
                 conn.client.ReceiveTimeout = 2000;
-                return Write(conn, Match, question) && Read(conn)[0] == MatchYes;
+                return ticket == mine && Write(conn, Match, question) && Read(conn)[0] == MatchYes;
             }
             catch (Exception)
             {

@@ -187,5 +187,8 @@ namespace Oculus.Platform
     public class VoipAudioSourceHiLevel : MonoBehaviour
     {
         public ulong senderID;
+
+        // As the SDK's component does, it plays the peer's voice through an AudioSource of its own.
+        void Awake() => gameObject.AddComponent<AudioSource>();
     }
 }
