@@ -93,7 +93,7 @@ namespace UnityEngine
         {
         }
 
-        public bool isDone { get { return done; } }
+        internal bool isDone { get { return done; } }
 
         bool IYieldWait.KeepWaiting { get { return !done; } }
     }

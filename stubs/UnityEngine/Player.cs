@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -41,7 +42,7 @@ namespace UnityEngine
         public static void Load()
         {
             loaded = true;
-            Debug.Log("Player: Awake and OnEnable for the scene's " + objects.Count + " objects");
+            Debug.Log("Player: Awake for " + Declaring(Message.Awake, objects.SelectMany(go => go.components).Where(c => c.owner.activeInHierarchy)));
             foreach (GameObject go in objects.ToArray())
                 foreach (Component c in go.components.ToArray())
                     Refresh(c);
@@ -60,7 +61,7 @@ namespace UnityEngine
                     if (c.live)
                         live.Add(c);
             if (Time.frame == 1)
-                Debug.Log("Player: first frame, Start for " + live.Count + " components");
+                Debug.Log("Player: Start for " + Declaring(Message.Start, live));
             foreach (Component c in live)
             {
                 if (c.live && !c.started)
@@ -222,6 +223,12 @@ namespace UnityEngine
             {
                 Debug.LogError(e);
             }
+        }
+
+        // The script types among the components that declare the message, for the log.
+        private static string Declaring(Message message, IEnumerable<Component> components)
+        {
+            return string.Join(", ", components.Where(c => MessagesOf(c.GetType())[(int)message] != null).Select(c => c.GetType().Name).Distinct());
         }
 
         // The messages a type declares, with any visibility, itself or in a base class.
