@@ -36,15 +36,12 @@ namespace DeltaDNA
 
         internal bool HasStarted { get; private set; }
 
-        internal string UserID { get; private set; }
-
         public void StartSDK(string envKey, string collectURL, string engageURL, string userID)
         {
             const string userKey = "DDSDK_USER_ID";
             if (string.IsNullOrEmpty(userID))
                 userID = PlayerPrefs.HasKey(userKey) ? PlayerPrefs.GetString(userKey) : Guid.NewGuid().ToString();
             PlayerPrefs.SetString(userKey, userID);
-            UserID = userID;
             HasStarted = true;
             Debug.Log("DDNA: analytics started for user " + userID + " (client " + ClientVersion + ")");
         }

@@ -25,7 +25,7 @@ namespace Oculus.Platform
         internal const byte Hello = 1, NetConnect = 2, VoipStart = 5, NetData = 8, Ping = 9, Pong = 10,
             Match = 11, MatchYes = 12, MatchNo = 13, RoomLeft = 14;
         static readonly byte[] None = new byte[0];
-        internal static TimeSpan connectTimeout = TimeSpan.FromSeconds(5);
+        static readonly TimeSpan connectTimeout = TimeSpan.FromSeconds(5);
 
         internal enum State { None, Requested, Incoming, Connected }
 
@@ -446,8 +446,8 @@ namespace Oculus.Platform
             return request;
         }
 
-        // The friends, Online when the friend's program answers on its port (asked off the main thread).
-        // Presence is asked of each friend's program on the spot, so replies keep the order of requests.
+        // The friends, Online when the friend's program answers on its port. Presence is asked on the
+        // spot, so replies keep the order of requests.
         internal Request<UserList> Friends()
         {
             var users = new List<User>();

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    internal delegate void UnityAction<T0>(T0 arg0);
+    public delegate void UnityAction<T0>(T0 arg0);
 
     [Serializable]
     public abstract class UnityEventBase
@@ -41,7 +41,7 @@ namespace UnityEngine.Events
     }
 
     [Serializable]
-    internal abstract class UnityEvent<T0> : UnityEventBase
+    public abstract class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call)
         {

@@ -74,7 +74,7 @@ namespace UnityEngine.UI
     public class Slider : Selectable
     {
         [Serializable]
-        internal class SliderEvent : UnityEvent<float>
+        public class SliderEvent : UnityEvent<float>
         {
         }
 
@@ -84,19 +84,19 @@ namespace UnityEngine.UI
         [SerializeField] private float m_Value;
         [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
 
-        internal float minValue
+        public float minValue
         {
             get { return m_MinValue; }
             set { m_MinValue = value; Set(m_Value); }
         }
 
-        internal float maxValue
+        public float maxValue
         {
             get { return m_MaxValue; }
             set { m_MaxValue = value; Set(m_Value); }
         }
 
-        internal bool wholeNumbers
+        public bool wholeNumbers
         {
             get { return m_WholeNumbers; }
             set { m_WholeNumbers = value; Set(m_Value); }
@@ -108,7 +108,7 @@ namespace UnityEngine.UI
             set { Set(value); }
         }
 
-        internal SliderEvent onValueChanged
+        public SliderEvent onValueChanged
         {
             get { return m_OnValueChanged; }
         }

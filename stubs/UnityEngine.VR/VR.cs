@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.VR.VRSettings and InputTracking (Unity engine): no headset here; the
-// render scale and the recentre requests are kept.
+// render scale is kept.
 namespace UnityEngine.VR
 {
     public static class VRSettings
@@ -9,12 +9,9 @@ namespace UnityEngine.VR
 
     public static class InputTracking
     {
-        // How often the tracking origin was reset to the current head pose.
-        internal static int recenterCount;
-
+        // The head pose is the camera's own; there is no tracking origin to reset.
         public static void Recenter()
         {
-            recenterCount++;
         }
     }
 }

@@ -103,7 +103,6 @@ namespace UnityEngine
 
         public WWW(string url)
         {
-            this.url = url;
             try
             {
                 data = File.ReadAllBytes(AssetBundle.Key(url));
@@ -117,7 +116,6 @@ namespace UnityEngine
         // Nothing is cached here, so the version does not matter.
         private WWW(string url, int version)
         {
-            this.url = url;
             assetBundle = AssetBundle.Load(url, out string message);
             if (message != null)
                 Fail(message);
@@ -125,8 +123,6 @@ namespace UnityEngine
                 Debug.Log("AssetBundle: loaded " + url);
         }
 
-        internal string url { get; }
-        internal string error { get; private set; }
 
         public AssetBundle assetBundle { get; }
 
@@ -143,7 +139,6 @@ namespace UnityEngine
 
         private void Fail(string message)
         {
-            error = message;
             Debug.LogError(message);
         }
     }

@@ -12,16 +12,11 @@ namespace UnityEngine
 
     public sealed class AudioSource : Behaviour
     {
-        internal bool playOnAwake = true;
         private bool paused;
-
-        // The last one-shot clip played and its volume, for tests.
-        internal AudioClip lastOneShot;
-        internal float lastOneShotVolume;
 
         public bool isPlaying
         {
-            get { return playOnAwake && !paused && enabled && gameObject.activeInHierarchy; }
+            get { return !paused && enabled && gameObject.activeInHierarchy; }
         }
 
         public bool mute { internal get; set; }
@@ -36,10 +31,9 @@ namespace UnityEngine
             paused = false;
         }
 
+        // No sound here.
         public void PlayOneShot(AudioClip clip, float volumeScale)
         {
-            lastOneShot = clip;
-            lastOneShotVolume = volumeScale;
         }
     }
 }

@@ -36,12 +36,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        private static System.Random generator = new System.Random();
-
-        internal static void InitState(int seed)
-        {
-            generator = new System.Random(seed);
-        }
+        private static readonly System.Random generator = new System.Random();
 
         // Max is exclusive; Range(n, n) gives n.
         public static int Range(int min, int max)
