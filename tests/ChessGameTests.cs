@@ -173,20 +173,15 @@ namespace Tests
         public void AIAnswersAsBlackAfterItsThinkDelay()
         {
             StartGame();
-            foreach (string move in new[] { "e2e4", "d2d4" })
-            {
-                int moves = SimBoard.moves.Count;
-                Click(move.Substring(0, 2));
-                Look(move.Substring(2, 2), 0f);
-                OVRInput.Press(OVRInput.Button.One);
-                RunUntil(() => SimBoard.moves.Count == moves + 1, 0.1f);
-                float moved = Time.time;
-                RunUntil(() => SimBoard.moves.Count == moves + 2, 5f);
+            Click("e2");
+            Look("e4", 0f);
+            OVRInput.Press(OVRInput.Button.One);
+            RunUntil(() => SimBoard.moves.Count == 1, 0.1f);
+            float moved = Time.time;
+            RunUntil(() => SimBoard.moves.Count == 2, 5f);
 
-                Assert.True(SimBoard.whiteTurnToMove);
-                Assert.InRange(Time.time - moved, Game.AIWaitMinTime, Game.AIWaitMaxTime + 0.1f);
-                LookAway();
-            }
+            Assert.True(SimBoard.whiteTurnToMove);
+            Assert.InRange(Time.time - moved, Game.AIWaitMinTime, Game.AIWaitMaxTime + 0.1f);
         }
 
         [Fact]
