@@ -44,8 +44,9 @@ public class ChessSimulation : MonoBehaviour
 
     public void Reset()
     {
-        // A fresh board replaces the old one; the revertedMoves list is left as it is.
+        // A fresh board replaces the old one, and a new game has no taken-back moves to replay.
         simulationBoard = new cgBoard(null);
+        revertedMoves.Clear();
         isChecked = false;
         isGameOver = false;
     }

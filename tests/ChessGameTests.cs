@@ -65,6 +65,18 @@ namespace Tests
             LookAway();
         }
 
+        // The user's moves by gaze and controller button, each followed by the AI's reply.
+        static void PlayAgainstAI(params string[] moves)
+        {
+            foreach (string move in moves)
+            {
+                Click(move.Substring(0, 2));
+                Click(move.Substring(2, 2));
+                RunUntil(() => SimBoard.whiteTurnToMove, 3f);
+            }
+            LookAway();
+        }
+
         static void RunUntil(System.Func<bool> done, float limit)
         {
             for (float end = Time.time + limit; !done() && Time.time < end;) Player.Frame(0.02f);
@@ -238,13 +250,7 @@ namespace Tests
         public void DpadTakesBackAndReplaysAFullMoveAgainstTheAI()
         {
             StartGame();
-            foreach (string move in new[] { "e2e4", "d2d4", "d1d4" })
-            {
-                Click(move.Substring(0, 2));
-                Click(move.Substring(2, 2));
-                RunUntil(() => SimBoard.whiteTurnToMove, 3f);
-            }
-            LookAway();
+            PlayAgainstAI("e2e4", "d2d4", "d1d4");
             const string knightTookPawn = "r1bqkbnr/pppppppp/8/8/3nP3/8/PPP2PPP/RNBQKBNR";
 
             Press(OVRInput.Button.DpadLeft);
@@ -329,6 +335,31 @@ namespace Tests
             Scene.Press(blade.startSingleplayerButtonObject);
             Play("d2d4");
             Assert.StartsWith("d2-d4 ", History());
+        }
+
+        [Fact]
+        public void StopButtonLeavesNothingToReplayInTheNextGame()
+        {
+            StartGame();
+            PlayAgainstAI("b1a3", "a3b5", "b5c7");
+            Press(OVRInput.Button.DpadLeft);
+            Scene.Press(ChessBlade.resignButtonObject);
+            Scene.Press(Scene.Find<BladeMenuTabs>().tabButtons[0]);
+            Scene.Press(ChessBlade.startSingleplayerButtonObject);
+
+            System.IO.TextWriter console = System.Console.Out;
+            System.IO.StringWriter log = new System.IO.StringWriter();
+            System.Console.SetOut(log);
+            try
+            {
+                Press(OVRInput.Button.DpadRight);
+            }
+            finally
+            {
+                System.Console.SetOut(console);
+            }
+            AssertBoard(Initial);
+            Assert.DoesNotContain("Error:", log.ToString());
         }
     }
 }
