@@ -251,8 +251,6 @@ public static partial class SceneBuilder
         ChessGame game = chess.AddComponent<ChessGame>();
         Set(game, "label", "Chess");
         Set(game, "token", "chess");
-        game.AIWaitMinTime = 1f;
-        game.AIWaitMaxTime = 2.5f;
         chess.AddComponent<ChessSimulation>();
         ChessUI chessUI = chess.AddComponent<ChessUI>();
         Set(chessUI, "chessPiecePlacementSounds", new List<AudioClip> { Asset<AudioClip>("PiecePlaced1"), Asset<AudioClip>("PiecePlaced2") });

@@ -4,8 +4,6 @@
 /// </summary>
 public interface IChessOpponent
 {
-    void Initialize();
-
     void Reset();
 
     void SetDifficulty(int difficulty);

@@ -293,6 +293,8 @@ namespace Tests
             StartGame(data);
             cgEngine engine = Scene.Find<cgEngine>();
             Assert.Equal(5f, ChessBlade.difficultyButtonObject.GetComponent<Slider>().value);
+            // The label's text follows the slider (SliderValueUIText, one-based).
+            Assert.Equal("Difficulty 6", ChessBlade.GetComponentsInChildren<SliderValueUIText>()[0].GetComponent<Text>().text);
             Assert.Equal((2, 3, 2), (engine.SearchDepthWeak, engine.SearchDepthStrong, engine.SearchDepthEndGame));
         }
 

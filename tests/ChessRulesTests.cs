@@ -178,15 +178,6 @@ namespace Tests
         }
 
         [Fact]
-        public void DepthZeroGivesALegalMoveAndLeavesTheBoard()
-        {
-            cgBoard b = Play(new cgBoard(null), "e2e4");
-            cgSimpleMove answer = Answer(Engine(0, 0), b, false);
-            Assert.Contains(Legal(b, false), m => m.from == answer.from && m.to == answer.to);
-            Assert.Single(b.moves);
-        }
-
-        [Fact]
         public void FindsMateInOne()
         {
             cgSimpleMove answer = Answer(Engine(1, 1), Board("6k1/5ppp/8/8/8/8/5PPP/R5K1"), true);

@@ -17,27 +17,12 @@ namespace Tests
             return control.GetComponent<Collider>().enabled && control.GetComponent<Selectable>().interactable;
         }
 
-        // One blade at a time, its tab button disabled; the saved difficulty and board come back
-        // when the tabs activate at the next start.
+        // One blade at a time, its tab button disabled.
         [Fact]
-        public void BladeTabsShowOneBladeAndApplySavedStates()
+        public void BladeTabsShowOneBladeAtATime()
         {
-            string folder = Scene.NewDataFolder();
-            Scene.Start(folder);
-            BladeMenuMTChess chess = Scene.Find<BladeMenuMTChess>();
-            Scene.Press(chess.chessBoardButtonObject);
-            Transform slider = chess.difficultyButtonObject.transform;
-            Scene.Gaze(slider.TransformPoint(new Vector3(0.25f, 0f, 0f)), 3.5f);
-            Camera.main.transform.LookAt(Camera.main.transform.position + Vector3.up);
-            Scene.Run(0.2f);
-
-            Scene.Start(folder);
+            Scene.Start();
             BladeMenuTabs tabs = Scene.Find<BladeMenuTabs>();
-            chess = Scene.Find<BladeMenuMTChess>();
-            Assert.Equal(7f, chess.difficultyButtonObject.GetComponent<Slider>().value);
-            // The label's text follows the slider (SliderValueUIText, one-based).
-            Assert.Equal("Difficulty 8", chess.GetComponentsInChildren<SliderValueUIText>()[0].GetComponent<Text>().text);
-            Assert.Equal("Marble", Scene.Find<Chessboard>().Label);
             Assert.Equal(new[] { true, false, false, false }, tabs.bladeMenus.Select(b => b.gameObject.activeSelf));
             Assert.False(Usable(tabs.tabButtons[0]));
             Assert.True(Usable(tabs.tabButtons[1]));

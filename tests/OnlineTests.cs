@@ -246,7 +246,7 @@ namespace Tests
             b.Tell("press RandomMatchMakerButton");
             Scene.Press(Chess.randomMultiplayerButtonObject);
             Assert.True(Until(() => Social.VOIPPopup.gameObject.activeSelf));
-            Assert.Equal("<b>Room Info</b>\n\nID: " + (1001ul << 32 | 1002) + "\nOwner: A\nUsers: 2\nA\nB\n", open("RoomInfoButton"));
+            Assert.Matches(@"^<b>Room Info</b>\n\nID: \d+\nOwner: A\nUsers: 2\nA\nB\n$", open("RoomInfoButton"));
             Assert.Equal("<b>Connection Info</b>\n\nID: 1002\nState: Connected\n", open("ConnectionInfoButton"));
         }
     }

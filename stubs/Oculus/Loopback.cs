@@ -6,7 +6,6 @@
 // Wire format: frames of [int32 length][byte kind][payload]; each connection opens with Hello(user id).
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -82,8 +81,7 @@ namespace Oculus.Platform
         readonly Dictionary<ulong, Conn> links = new Dictionary<ulong, Conn>();
         internal readonly Channel net = new Channel(NetConnect), voip = new Channel(VoipStart);
         internal readonly Queue<Packet> packets = new Queue<Packet>();
-        readonly Dictionary<ulong, (Request<PingResult> request, ulong peer, long start)> pings =
-            new Dictionary<ulong, (Request<PingResult>, ulong, long)>();
+        readonly Dictionary<ulong, Request<PingResult>> pings = new Dictionary<ulong, Request<PingResult>>();
         ulong pingCount;
         internal VoipMuteState microphone = VoipMuteState.Unmuted;
         internal Message<Room>.Callback onMatchFound, onRoomUpdate;
@@ -308,7 +306,6 @@ namespace Oculus.Platform
                 while (true)
                 {
                     byte[] frame = Read(conn);
-                    long at = Stopwatch.GetTimestamp();
                     if (frame[0] == Ping)
                     {
                         Write(conn, Pong, frame[1..]);
@@ -319,7 +316,7 @@ namespace Oculus.Platform
                     }
                     else
                     {
-                        Post(() => Receive(conn, frame, at));
+                        Post(() => Receive(conn, frame));
                     }
                 }
             }
@@ -330,7 +327,7 @@ namespace Oculus.Platform
             }
         }
 
-        void Receive(Conn conn, byte[] frame, long at)
+        void Receive(Conn conn, byte[] frame)
         {
             ulong peer = conn.peer;
             Channel channel = frame[0] >= VoipStart && frame[0] < NetData ? voip : net;
@@ -352,11 +349,11 @@ namespace Oculus.Platform
             }
             else if (frame[0] == NetData && net.Get(peer) == State.Connected)
             {
-                packets.Enqueue(new Packet(peer, frame[1..]));
+                packets.Enqueue(new Packet(frame[1..]));
             }
             else if (frame[0] == Pong && pings.Remove(Id(frame), out var ping))
             {
-                ping.request.Answer(new PingResult(ping.peer, (ulong)Stopwatch.GetElapsedTime(ping.start, at).Ticks / 10));
+                ping.Answer(new PingResult());
             }
             else if (frame[0] == RoomLeft && room != null && room.ID == Id(frame))
             {
@@ -442,7 +439,7 @@ namespace Oculus.Platform
             {
                 return request.Fail("not connected to " + peer);
             }
-            pings[token] = (request, peer, Stopwatch.GetTimestamp());
+            pings[token] = request;
             return request;
         }
 

@@ -60,23 +60,22 @@ namespace Oculus.Platform.Models
 
     public class PingResult
     {
-        internal readonly ulong ID;
-        internal readonly ulong PingTimeUsec;
-
-        internal PingResult(ulong id, ulong pingTimeUsec) => (ID, PingTimeUsec) = (id, pingTimeUsec);
+        internal PingResult()
+        {
+        }
     }
 
     public class OrgScopedID
     {
-        internal readonly ulong ID;
-
-        internal OrgScopedID(ulong id) => ID = id;
+        internal OrgScopedID()
+        {
+        }
     }
 
     public class UserProof
     {
-        internal readonly string Value;
-
-        internal UserProof(string value) => Value = value;
+        internal UserProof()
+        {
+        }
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for the Oculus Platform SDK's service calls (Oculus.Platform: Core, Entitlements, Users,
 // Rooms, Matchmaking, Net, Voip): each call is answered by the loopback service (Loopback.cs) from
 // the users directory and the links between programs on 127.0.0.1.
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Oculus.Platform.Models;
@@ -60,11 +59,11 @@ namespace Oculus.Platform
         public static Request<OrgScopedID> GetOrgScopedID(ulong userID)
         {
             return Loopback.Current.Find(userID) == null ? new Request<OrgScopedID>().Fail("unknown user " + userID)
-                : new Request<OrgScopedID>().Answer(new OrgScopedID(userID));
+                : new Request<OrgScopedID>().Answer(new OrgScopedID());
         }
 
         public static Request<UserProof> GetUserProof() =>
-            new Request<UserProof>().Answer(new UserProof(Guid.NewGuid().ToString("N")));
+            new Request<UserProof>().Answer(new UserProof());
     }
 
     public static class Rooms
@@ -145,12 +144,10 @@ namespace Oculus.Platform
 
     public sealed class Packet
     {
-        internal readonly ulong SenderID;
         readonly byte[] data;
 
-        internal Packet(ulong senderID, byte[] data)
+        internal Packet(byte[] data)
         {
-            SenderID = senderID;
             this.data = data;
         }
 

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Input and KeyCode (Unity engine). There is no keyboard: the host
-// presses a key or button between frames (PressKey/PressButton, host-facing, not in Unity); the
-// press is "down" during the next frame and "up" during the frame after.
+// presses a key between frames (PressKey, host-facing, not in Unity); the press is "down" during
+// the next frame and "up" during the frame after. No input button is ever pressed.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -14,16 +14,15 @@ namespace UnityEngine
     public static class Input
     {
         private static readonly Dictionary<KeyCode, int> keys = new Dictionary<KeyCode, int>();
-        private static readonly Dictionary<string, int> buttons = new Dictionary<string, int>();
 
         public static bool GetButtonDown(string buttonName)
         {
-            return buttons.TryGetValue(buttonName, out int frame) && frame == Time.frame;
+            return false;
         }
 
         public static bool GetButtonUp(string buttonName)
         {
-            return buttons.TryGetValue(buttonName, out int frame) && frame + 1 == Time.frame;
+            return false;
         }
 
         public static bool GetKeyDown(KeyCode key)
@@ -41,15 +40,9 @@ namespace UnityEngine
             keys[key] = Time.frame + 1;
         }
 
-        public static void PressButton(string buttonName)
-        {
-            buttons[buttonName] = Time.frame + 1;
-        }
-
         internal static void Clear()
         {
             keys.Clear();
-            buttons.Clear();
         }
     }
 }

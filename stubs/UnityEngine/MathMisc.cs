@@ -7,7 +7,6 @@ namespace UnityEngine
     public static class Mathf
     {
         internal const float Deg2Rad = MathF.PI / 180f;
-        internal const float Rad2Deg = 180f / MathF.PI;
 
         public static float Abs(float f) { return Math.Abs(f); }
         public static int Abs(int value) { return Math.Abs(value); }

@@ -57,36 +57,6 @@ namespace UnityEngine
             return Multiply(Multiply(AngleAxis(y, Vector3.up), AngleAxis(x, Vector3.right)), AngleAxis(z, Vector3.forward));
         }
 
-        internal Vector3 eulerAngles
-        {
-            get
-            {
-                Vector3 f = Rotate(this, Vector3.forward);
-                Vector3 r = Rotate(this, Vector3.right);
-                Vector3 u = Rotate(this, Vector3.up);
-                float ex = MathF.Atan2(-f.y, MathF.Sqrt(f.x * f.x + f.z * f.z));
-                float ey, ez;
-                if (MathF.Abs(f.y) > 0.9999f)
-                {
-                    // Looking straight up or down: the roll folds into the yaw.
-                    ey = MathF.Atan2(-r.z, r.x);
-                    ez = 0;
-                }
-                else
-                {
-                    ey = MathF.Atan2(f.x, f.z);
-                    ez = MathF.Atan2(r.y, u.y);
-                }
-                return new Vector3(Degrees(ex), Degrees(ey), Degrees(ez));
-            }
-        }
-
-        private static float Degrees(float radians)
-        {
-            float d = radians * Mathf.Rad2Deg % 360f;
-            return d < 0 ? d + 360f : d;
-        }
-
         public static Quaternion LookRotation(Vector3 forward)
         {
             return LookRotation(forward, Vector3.up);

@@ -34,9 +34,7 @@ namespace UnityEngine
         public static Vector3 up { get { return new Vector3(0, 1, 0); } }
         public static Vector3 down { get { return new Vector3(0, -1, 0); } }
         internal static Vector3 forward { get { return new Vector3(0, 0, 1); } }
-        internal static Vector3 back { get { return new Vector3(0, 0, -1); } }
         internal static Vector3 right { get { return new Vector3(1, 0, 0); } }
-        internal static Vector3 left { get { return new Vector3(-1, 0, 0); } }
 
         public static Vector3 operator +(Vector3 a, Vector3 b)
         {
@@ -70,11 +68,6 @@ namespace UnityEngine
         internal static Vector3 ScaleBy(Vector3 a, Vector3 b)
         {
             return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
-        }
-
-        internal static Vector3 Negate(Vector3 v)
-        {
-            return new Vector3(-v.x, -v.y, -v.z);
         }
 
         internal static Vector3 Divide(Vector3 v, float d)

@@ -9,7 +9,6 @@ namespace UnityEngine
 {
     public class Material : Object
     {
-        internal readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
         internal readonly Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
 
         internal Material()
@@ -19,7 +18,6 @@ namespace UnityEngine
         internal Material(Material source)
         {
             name = source.name;
-            textures = new Dictionary<string, Texture>(source.textures);
             offsets = new Dictionary<string, Vector2>(source.offsets);
         }
 
@@ -29,14 +27,9 @@ namespace UnityEngine
             set { SetTextureOffset("_MainTex", value); }
         }
 
+        // Nothing is drawn, so the texture is not kept.
         public void SetTexture(string name, Texture value)
         {
-            textures[name] = value;
-        }
-
-        internal Texture GetTexture(string name)
-        {
-            return textures.TryGetValue(name, out Texture t) ? t : null;
         }
 
         public void SetTextureOffset(string name, Vector2 value)

@@ -49,12 +49,9 @@ namespace UnityStandardAssets.ImageEffects
         public float m_Lut0Amount = 1f;
         public Texture2D m_2DLut0;
 
-        // The lookup texture in use since the last conversion.
-        internal Texture2D m_AppliedLut;
-
+        // Nothing is converted here.
         public void ConvertAndApply2dLut()
         {
-            m_AppliedLut = m_2DLut0;
         }
     }
 }
