@@ -352,14 +352,8 @@ namespace Tests
             System.IO.TextWriter console = System.Console.Out;
             System.IO.StringWriter log = new System.IO.StringWriter();
             System.Console.SetOut(log);
-            try
-            {
-                Press(OVRInput.Button.DpadRight);
-            }
-            finally
-            {
-                System.Console.SetOut(console);
-            }
+            Press(OVRInput.Button.DpadRight);
+            System.Console.SetOut(console);
             AssertBoard(Initial);
             Assert.DoesNotContain("Error:", log.ToString());
         }
