@@ -197,7 +197,7 @@ namespace Tests
             b.Tell("press ResignButton");
             Assert.True(Until(() => Social.disconnectPopup.gameObject.activeSelf));
             Assert.True(Until(() => heard.Contains("resign")));
-            Assert.True(b.Saw("ended"));
+            Assert.True(Until(() => b.Saw("ended")));
             ChessVisualization vis = Scene.Find<ChessVisualization>();
             Assert.Equal(ChessConstants.PieceColor.White, vis.GetChessPieceColor(ChessConstants.Chess.SquareIndexDictionary["f2"]));
             Assert.True(On(Chess.startSingleplayerButtonObject) && On(Chess.difficultyButtonObject));
