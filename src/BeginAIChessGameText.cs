@@ -6,10 +6,11 @@ public class BeginAIChessGameText : MonoBehaviour {
     public GameObject beginGameText;
 
     private bool bVisible;
+    private Coroutine countdown;
     
     /// <summary>
-    /// Resets a showing banner before restarting it; an earlier countdown still running can hide
-    /// the new one before its full 3 seconds.
+    /// Resets a showing banner and stops its countdown before restarting it, so the new one stays
+    /// its full 3 seconds.
     /// </summary>
     public void ShowBeginAIGameText()
     {
@@ -18,13 +19,14 @@ public class BeginAIChessGameText : MonoBehaviour {
             particleEffect.SetActive(false);
             beginGameText.SetActive(false);
             bVisible = false;
+            StopCoroutine(countdown);
         }
 
         particleEffect.SetActive(true);
         beginGameText.SetActive(true);
         bVisible = true;
         
-        StartCoroutine(CountdownTillInactive());
+        countdown = StartCoroutine(CountdownTillInactive());
     }
 
     public IEnumerator CountdownTillInactive()

@@ -81,6 +81,9 @@ public class BladeMenuMTChess : GUIWindow
 	{
 		base.Dispose();
 
+		chessGame.RemoveOpponentOfferDrawCallback( OpponentOfferedDraw );
+		chessGame.RemoveOpponentAcceptDrawCallback( OpponentAcceptedDraw );
+		chessGame.RemoveOpponentResignCallback( OpponentResigned );
 		chessGame.UnregisterCallbackMultiplayerGameStarted( MultiplayerGameStarted );
 		chessGame.UnregisterCallbackMultiplayerGameEnded( MultiplayerGameEnded );
 	}
@@ -278,15 +281,16 @@ public class BladeMenuMTChess : GUIWindow
 	}
 
 	/// <summary>
-	/// Random matchmaking and material stay disabled after a game, unlike the options restored
-	/// here.
+	/// Restores every option that DisableChessOptions turned off.
 	/// </summary>
 	void EnableChessOptions()
 	{
 		startSingleplayerButton.Enable();
         inviteMultiplayerButton.Enable();
+        randomMultiplayerButton.Enable();
 		chessPieceSetButton.Enable();
 		chessBoardButton.Enable();
+		chessMaterialButton.Enable();
 	}
 
 	void DisableChessOptions()

@@ -215,6 +215,7 @@ public class BladeMenuMoveHistory: GUIWindow {
 		}
 
 		highlightIndex = -1;
+		SetButtonStates();
 	}
 
 	public void UndoMove() {

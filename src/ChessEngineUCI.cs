@@ -57,7 +57,7 @@ class ChessEngineUCI : ChessEngineInterface
     public override void Initialize()
     {
         // Restarting closes the old process first so two engines never share the input stream.
-        if (myState != UCIstate.Pre)
+        if (EngineProc != null)
         {
             Close();
             myState = UCIstate.Pre;
@@ -242,6 +242,12 @@ class ChessEngineUCI : ChessEngineInterface
             {
                 // Written without the lock, so this buffer is touched only on the output thread.
                 LineBuffer = LineBuffer + outLine.Data + "\n"; // skip output parsing while locked
+                // The reader holds the lock only to take NewLines, so the parked line is flushed as
+                // soon as it lets go; the engine's last line (bestmove, readyok) is not left behind.
+                SpinWait.SpinUntil(() => Interlocked.Exchange(ref lockFlag, 1) == 0);
+                NewLines = NewLines + LineBuffer;
+                LineBuffer = string.Empty;
+                Interlocked.Exchange(ref lockFlag, 0);
             }
         }
     }

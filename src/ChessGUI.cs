@@ -94,30 +94,44 @@ public class ChessGUI : GUIModule {
     /// Any move hides the check warning, so it stays up only until the next move.
     /// </summary>
     public void HandleMove() { 
-        checkDialog.Hide();
+        if (checkDialog != null) {
+            checkDialog.Hide();
+        }
     }
     
     public void HandleCheck() {
-        checkDialog.Show();
+        if (checkDialog != null) {
+            checkDialog.Show();
+        }
     }
     
     public void HandleWin() {
-        winDialog.Show();
+        if (winDialog != null) {
+            winDialog.Show();
+        }
     }
     
     public void HandleLoss() {
-        lossDialog.Show();
+        if (lossDialog != null) {
+            lossDialog.Show();
+        }
     }
     
     public void HandleDraw() {
-        drawDialog.Show();
+        if (drawDialog != null) {
+            drawDialog.Show();
+        }
     }
     
     public void ShowPawnPromotionWindow() {
-        pawnPromotionModal.Show();
+        if (pawnPromotionModal != null) {
+            pawnPromotionModal.Show();
+        }
     }
     
     public void HidePawnPromotionWindow() {
-        pawnPromotionModal.Hide();
+        if (pawnPromotionModal != null) {
+            pawnPromotionModal.Hide();
+        }
     }
 }

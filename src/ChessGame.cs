@@ -31,8 +31,8 @@ public class ChessGame : MagicTableGame
     private float AIMoveWaitTime;
     
     /// <summary>
-    /// Created once in Initialize and reused. Starting the same enumerator again after
-    /// StopCoroutine continues its loop where it stopped instead of starting fresh.
+    /// Created in Initialize and again on each Activate, so a reply held back when the game was
+    /// deactivated is not applied to the new game.
     /// </summary>
     private IEnumerator OpponentMoveUpdateCoroutine;
     
@@ -169,6 +169,7 @@ public class ChessGame : MagicTableGame
         
         if (OpponentMoveUpdateCoroutine != null)
         {
+            OpponentMoveUpdateCoroutine = OpponentMoveUpdate();
             StartCoroutine(OpponentMoveUpdateCoroutine);
         }
     }

@@ -418,7 +418,7 @@ void SendHeadPoseMessage(float[] headPoseValues)
         
         while ((packet = P2P.ReadPacket()) != null)
         {
-            packet.ReadBytes(bytesRead);
+            int packetSize = (int)packet.ReadBytes(bytesRead);
             
             // Packet is read as an array of bytes
             // Index its element from 0, to index it correctly we need to subtract its messageID field length from its position
@@ -426,7 +426,7 @@ void SendHeadPoseMessage(float[] headPoseValues)
             switch (bytesRead[0])
             {
                 case MessageID.ChessMove:
-                    HandleChessMoveMessage(bytesRead);
+                    HandleChessMoveMessage(bytesRead, packetSize);
                     break;
                     
                 case MessageID.ChessOfferDraw:
@@ -462,12 +462,12 @@ void SendHeadPoseMessage(float[] headPoseValues)
     //------------------------------------------------------------
     // Handle Methods
     
-    void HandleChessMoveMessage(byte[] bytesRead)
+    void HandleChessMoveMessage(byte[] bytesRead, int packetSize)
     {
-        // Skips the ID byte.
+        // Skips the ID byte; only this packet's bytes are decoded, not the rest of the buffer.
         int bytesIndex = 1; // bytesIndex starts at 1
         
-        string move = System.Text.Encoding.UTF8.GetString(bytesRead, bytesIndex, bytesRead.Length - 1);
+        string move = System.Text.Encoding.UTF8.GetString(bytesRead, bytesIndex, packetSize - 1);
         
         if (OnChessMoveMessageReceived != null)
         {

@@ -205,6 +205,8 @@ public class ChessSimulation : MonoBehaviour
                     OnDraw();
                 }
 
+                isGameOver = true;
+
                 return true;
             }
 
@@ -238,6 +240,8 @@ public class ChessSimulation : MonoBehaviour
             {
                 OnDraw();
             }
+
+            isGameOver = true;
 
             return true;
         }

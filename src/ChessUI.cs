@@ -661,9 +661,9 @@ public class ChessUI : MonoBehaviour
 
 			// Check / Check Mate: format moveString: a4xb5=Q+ or a4xb5 = Q++
 			moveString += (chessSimulation.IsChecked ? "+" : string.Empty);  // use "+" if a Check takes place as a result of the move.
-			// Appends a second "+" on game over, so a mate reads "++"; any game over that follows
-			// a check gets this mark.
-			moveString += (chessSimulation.IsGameOver ? "+" : string.Empty); // use "++" if a Check Mate takes place as a result of the move.
+			// Appends a second "+" on a game over with check, so a mate reads "++"; a draw gets no
+			// mark.
+			moveString += (chessSimulation.IsChecked && chessSimulation.IsGameOver ? "+" : string.Empty); // use "++" if a Check Mate takes place as a result of the move.
 		}
 
 		return moveString;

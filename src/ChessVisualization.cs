@@ -311,9 +311,9 @@ public class ChessVisualization : MonoBehaviour {
         chessPiece.transform.position += Vector3.down;
         promotedPawns.Add(chessPiece);
 
-        // If a piece was already made for this promotion number by an earlier promotion that was
-        // taken back, it is reused instead of instantiating another.
-        if (promotedPawns.Count <= piecesPawnsPromotedTo.Count) {
+        // If a piece of this pawn's colour was already made for this promotion number by an earlier
+        // promotion that was taken back, it is reused instead of instantiating another.
+        if (promotedPawns.Count <= piecesPawnsPromotedTo.Count && piecesPawnsPromotedTo[promotedPawns.Count - 1].Color == chessPiece.Color) {
             ChessPiece newChessPiece = piecesPawnsPromotedTo[promotedPawns.Count - 1];
             newChessPiece.Move(chessboard.SquareToPosition(square));
             chessPieceOnSquare[square] = newChessPiece;
@@ -330,7 +330,13 @@ public class ChessVisualization : MonoBehaviour {
         }
         
         chessPieceQueen.SetSelectable(false);
-        piecesPawnsPromotedTo.Add(chessPieceQueen);
+        // A kept piece of the other colour belongs to the taken-back promotion; the new one takes
+        // its place.
+        if (promotedPawns.Count <= piecesPawnsPromotedTo.Count) {
+            Destroy(piecesPawnsPromotedTo[promotedPawns.Count - 1].gameObject);
+            piecesPawnsPromotedTo.RemoveAt(promotedPawns.Count - 1);
+        }
+        piecesPawnsPromotedTo.Insert(promotedPawns.Count - 1, chessPieceQueen);
     }
     /// <summary>
     /// The promoted-to piece is kept in piecesPawnsPromotedTo and only lowered, so a later Promote

@@ -112,6 +112,7 @@ public class InstallStockfish : Installer
         // file.
         ChModProc.WaitForExit();
         UnityEngine.Debug.Log("chmod process completed");
+        ChModProc.Dispose();
 
         if ( StockfishInstalled() )
 		{
@@ -224,11 +225,12 @@ public class InstallStockfish : Installer
         // cleanup
         AndroidJNI.DeleteGlobalRef(javaBuffer);
 
-		// The output stream is closed before the Java wrappers are released, so the file is
-		// flushed.
+		// Both streams are closed before the Java wrappers are released, so the file is flushed
+		// and the asset is let go.
 		outputStream.Call("close");
 		outputStream.Dispose();
 		outFile.Dispose();
+		inputStream.Call("close");
 		inputStream.Dispose();
 		assetManager.Dispose();
 		currentActivity.Dispose();

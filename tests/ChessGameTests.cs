@@ -194,6 +194,14 @@ namespace Tests
 
             Assert.True(SimBoard.whiteTurnToMove);
             Assert.InRange(Time.time - moved, Game.AIWaitMinTime, Game.AIWaitMaxTime + 0.1f);
+
+            // A reply still held back when the game is started again does not reach the new game.
+            StartGame();
+            Play("e2e4");
+            Scene.Run(0.3f);
+            Scene.Find<Main>().StartChess();
+            Scene.Run(3f);
+            AssertBoard(Initial);
         }
 
         [Fact]
@@ -216,6 +224,12 @@ namespace Tests
             Play("e2e4 e7e5 f1c4 b8c6 d1h5 g8f6 h5f7");
             Assert.True(Shown(Gui.winDialog));
             Assert.False(BoardSelectable);
+
+            // A dialog left unset is skipped.
+            StartGameAgainstSelf();
+            Gui.checkDialog = null;
+            Play("d2d4 e7e6 e2e4 f8b4 c2c3");
+            AssertBoard("rnbqk1nr/pppp1ppp/4p3/8/1b1PP3/2P5/PP3PPP/RNBQKBNR");
         }
 
         // The second game captures 30 pieces, which also fills both sides' capture slots.
@@ -225,6 +239,7 @@ namespace Tests
             StartGameAgainstSelf();
             Play("e2e3 a7a5 d1h5 a8a6 h5a5 h7h5 h2h4 a6h6 a5c7 f7f6 c7d7 e8f7 d7b7 d8d3 b7b8 d3h7 b8c8 f7g6 c8e6");
             Assert.True(Shown(Gui.drawDialog));
+            Assert.True(Scene.Find<ChessSimulation>().IsGameOver);
 
             StartGameAgainstSelf();
             Play("d2d4 e7e5 d4e5 d8g5 c1g5 f7f6 g5f6 g8f6 e5f6 g7f6 d1d7 c8d7 b1a3 f8a3 b2a3 d7h3 g1h3 h8g8 h3g5 f6g5 f2f4 g5f4 " +
@@ -233,6 +248,7 @@ namespace Tests
             Play("d1e2");
             Assert.True(Shown(Gui.drawDialog));
             Assert.False(BoardSelectable);
+            Assert.True(Scene.Find<ChessSimulation>().IsGameOver);
             AssertBoard("2k5/8/8/8/8/8/4K3/8");
         }
 
@@ -278,6 +294,13 @@ namespace Tests
             AssertBoard("1rbqkb1r/1p2pppp/5n2/p7/8/8/PPPP1PPP/RNBQKBNR");
             Play("g1f3");
             AssertBoard("1rbqkb1r/1p2pppp/5n2/p7/8/5N2/PPPP1PPP/RNBQKB1R");
+
+            // White's promotion is taken back, then black promotes: a black queen appears.
+            StartGameAgainstSelf();
+            Play("h2h4 g7g5 h4g5 h7h5 g5g6 h5h4 g6g7 h4h3 g7h8 h3g2");
+            Scene.Press(HistoryBlade().undoButtonObject);
+            Play("a2a3 h3g2 a3a4 g2h1");
+            AssertBoard("rnbqkbnr/ppppppP1/8/8/P7/8/1PPPPP2/RNBQKBNq");
         }
 
         [Fact]
@@ -330,7 +353,7 @@ namespace Tests
             Scene.Press(blade.resignButtonObject);
 
             AssertBoard(Initial);
-            Assert.True(Enabled(blade.startSingleplayerButtonObject) && Enabled(blade.chessBoardButtonObject));
+            Assert.True(Enabled(blade.startSingleplayerButtonObject) && Enabled(blade.chessBoardButtonObject) && Enabled(blade.randomMultiplayerButtonObject));
             Assert.False(Enabled(blade.resignButtonObject));
             Assert.Equal("", History());
             Scene.Press(Scene.Find<BladeMenuTabs>().tabButtons[0]);
