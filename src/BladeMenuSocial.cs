@@ -319,6 +319,10 @@ public class BladeMenuSocial : GUIWindow {
 	}
 
 	private void UpdateCurrentPage() {
+		// Until the first friends list arrives there is no page to show.
+		if (friendsList == null) {
+			return;
+		}
 		int firstIndex = currentPage * usersPerPage;
 		// For the last, partly filled page, lastIndex stops at the final friend; e.g. 6 friends on
 		// page 1 gives indices 4 to 5, and slots 2 and 3 are cleared.
@@ -471,7 +475,7 @@ public class BladeMenuSocial : GUIWindow {
 
 		public void SetActive(bool active) {
 			if (element != null) {
-				element.gameObject.SetActive(true);
+				element.gameObject.SetActive(active);
 			}
 		}
 

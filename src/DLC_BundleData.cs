@@ -209,7 +209,7 @@ public class DLC_BundleData : MonoBehaviour
 	{
 		get
 		{
-			return bundleType != BundleTypes.None || bundleType != BundleTypes.RoomOnly;
+			return bundleType != BundleTypes.None && bundleType != BundleTypes.RoomOnly;
 		}
 	}
 

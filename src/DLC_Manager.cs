@@ -118,6 +118,10 @@ public class DLC_Manager : MonoBehaviour
 				success = true;
 				bundlesLoaded[bundleInfo.name] = bundleData;
 			}
+			else
+			{
+				newBundle.Unload(true);
+			}
 		}
 		if (completionCallback != null)
 		{

@@ -95,15 +95,13 @@ public class DeveloperUI : MonoBehaviour
 		oculusPlatform.OnP2PConnectionStateChanged += UpdateConnectionInfo;                                  // Callback returns: Dictionary<ulong, P2PConnectionState> P2PConnectionStateDictionary.
 	}
 
-	/// <summary>
-	/// The connection-request handler is not unsubscribed here, so it stays attached after Dispose.
-	/// </summary>
 	public void Dispose()
 	{
 		oculusPlatform.OnGetLoggedInUser -= SetUser;                                                         // Callback returns: User loggedInUser.
 		oculusPlatform.OnGetLoggedInUserFriends -= UpdateLoggedInUserFriends;                                // Callback returns: UserList userList.
 		oculusPlatform.OnGetInvitableUserFriends -= UpdateLoggedInUserFriends;                               // Callback returns: UserList userList.
 		oculusPlatform.OnRoomUpdateNotification -= UpdateRoomInfo;                                           // Callback returns: Room room.
+		oculusPlatform.OnP2PReceivedConnectionRequest -= ReceivedConnectionRequest;                          // Callback returns: ulong userID.
 		oculusPlatform.OnP2PConnectionStateChanged -= UpdateConnectionInfo;                                  // Callback returns: Dictionary<ulong, P2PConnectionState> P2PConnectionStateDictionary.
 	}
 
@@ -136,7 +134,10 @@ public class DeveloperUI : MonoBehaviour
 			currentMenu.SetActive(false);
         }
 		currentMenu = menu;
-		currentMenu.SetActive(true);
+		if (currentMenu != null)
+        {
+			currentMenu.SetActive(true);
+        }
 	}
 
 	private void HideMenu()
@@ -192,13 +193,14 @@ public class DeveloperUI : MonoBehaviour
 
 	/// <summary>
 	/// Only online friends are listed, each wired to connect to that user when its button is
-	/// pressed. Items are appended, so the box keeps earlier entries.
+	/// pressed. Each list replaces the entries of the one before.
 	/// </summary>
 	public void UpdateLoggedInUserFriends(UserList userList)
     {
 		UIUserListBox userListBox = friendsListMenu.GetComponentInChildren<UIUserListBox>();
 		if(userListBox != null)
         {
+			userListBox.Clear();
 			foreach (User user in userList)
 			{
 				if (user.PresenceStatus == UserPresenceStatus.Online)

@@ -53,9 +53,11 @@ public class GUIModule : MonoBehaviour {
     public event Action<GUIWindow> OnReturnFocus;
 
     public virtual void Dispose() {
-        this.main.UnregisterCallbackApplicationPaused(this.OnApplicationPaused);
-        this.main.UnregisterCallbackApplicationUnpaused(this.OnApplicationUnpaused);
-        this.main.UnregisterCallbackPlayerRootTransformChanged(this.OnPlayerRootTransformChanged);
+        if (this.main != null) {
+            this.main.UnregisterCallbackApplicationPaused(this.OnApplicationPaused);
+            this.main.UnregisterCallbackApplicationUnpaused(this.OnApplicationUnpaused);
+            this.main.UnregisterCallbackPlayerRootTransformChanged(this.OnPlayerRootTransformChanged);
+        }
     }
 
     public virtual void Activate() {
@@ -168,8 +170,8 @@ public class GUIModule : MonoBehaviour {
     }
 
     private void OnApplicationPaused() {
-        // The found canvases are kept so that unpausing re-enables exactly this set.
-        this.activeCanvases = FindObjectsOfType<Canvas>();
+        // The enabled canvases are kept so that unpausing re-enables exactly this set.
+        this.activeCanvases = Array.FindAll(FindObjectsOfType<Canvas>(), c => c.enabled);
         if (this.activeCanvases != null) {
             for (int c = 0; c < this.activeCanvases.Length; ++c) {
                 this.activeCanvases[c].enabled = false;

@@ -50,6 +50,11 @@ public class GUIWindow : MonoBehaviour {
         // The object is activated before the timer starts, because a coroutine cannot be started
         // on an inactive object.
         gameObject.SetActive(true);
+        // A timer from an earlier Show is dropped, so only this Show's time counts.
+        if (this.timedHideCoroutine != null) {
+            StopCoroutine(this.timedHideCoroutine);
+            this.timedHideCoroutine = null;
+        }
         if (time != 0f) {
             this.timedHideCoroutine = StartCoroutine(this.TimedHide(time));
         }
@@ -141,7 +146,7 @@ public class GUIWindow : MonoBehaviour {
             this.uiElement = go.GetComponent<Selectable>();
             this.gazeTarget = go.GetComponent<VRGazeTargetUI>();
             // The enabled flag starts from the Selectable's current interactable state.
-            this.isEnabled = this.uiElement.IsInteractable();
+            this.isEnabled = this.uiElement != null && this.uiElement.IsInteractable();
 
             if (collider == null) {
                 Debug.LogError("GazeUIElement: Collider not found.");

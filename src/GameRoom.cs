@@ -213,7 +213,7 @@ public class GameRoom : MonoBehaviour
 
 		RPGTableObject = Instantiate(RPGTablePrefab);
 		RPGTableObject.transform.position = new Vector3(-0.1f, 0, 0.625f);
-		RPGTableObject.transform.parent = thisTransform;
+		RPGTableObject.transform.SetParent(thisTransform, false);
 		RPGTableObject.SetActive(false);
     }
 
@@ -247,11 +247,15 @@ public class GameRoom : MonoBehaviour
 
 	public Transform GetDefaultLocation()
     {
+		if(userTeleportLocations == null)
+			return null;
 		return userTeleportLocations.GetLocator("default");
 	}
 
 	public Transform GetDefaultOpponentLocation()
 	{
+		if(userTeleportLocations == null)
+			return null;
 		return userTeleportLocations.GetLocator("north");
 	}
 

@@ -541,9 +541,15 @@ public class Main : MonoBehaviour
 					RoomLoaded(loadedObjects);
 					break;
 				case AssetBundleType.BUNDLETYPE_BACKGROUND:
-					// The parent room must already be in roomDictionary, or this lookup throws.
-					BackgroundLoaded(roomDictionary[bundleInfo.parent],loadedObjects);
-					roomDictionary[bundleInfo.parent].SaveSkybox();
+					// A parent room that failed to load is not in roomDictionary: its background is
+					// left where it loaded.
+					GameRoom parentRoom;
+					roomDictionary.TryGetValue(bundleInfo.parent, out parentRoom);
+					BackgroundLoaded(parentRoom,loadedObjects);
+					if (parentRoom != null)
+					{
+						parentRoom.SaveSkybox();
+					}
 					break;
 			}
 		}

@@ -33,7 +33,7 @@ public class MaskAvatar : Avatar {
             // the facing side.
             gymPosition.z *= -1;
             thisTransform.localPosition = gymPosition;
-            Quaternion gymQuatenion = headTargetTransform.localRotation;
+            Quaternion gymQuatenion = headTargetTransform.rotation;
             gymQuatenion.z *= -1;
             gymQuatenion.w *= -1;
             thisTransform.localRotation = gymQuatenion;

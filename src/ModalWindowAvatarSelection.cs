@@ -62,6 +62,8 @@ public class ModalWindowAvatarSelection : ModalWindow {
 
     // OnCancelButtonPressed: Call by UI to cancel player avatar selection
     public void OnCancelButtonPressed() {
+        // The next Show previews the saved avatar again, not the one browsed to.
+        this.avatarIndex = PlayerPrefs.GetInt("Platform_Setting_AvatarIndex");
         HideMask();
         this.Hide();
     }

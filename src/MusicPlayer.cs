@@ -18,11 +18,11 @@ public class MusicPlayer : MonoBehaviour
 	{
 		if( audioSource.isPlaying )
 		{
-			audioSource.Pause();
+			Pause();
 		}
 		else
 		{
-			audioSource.UnPause();
+			Play();
 		}
 	}
 

@@ -94,12 +94,11 @@ public class OculusVoipManager
 		{
 			connectionStateDictionary.Add(iD, ConnectionState.Undefined);
 		}
-		// Connected only counts for peers we requested ourselves. An AcceptedConnection peer that
-		// reaches Connected stays AcceptedConnection and does not raise OnConnect.
+		// Connected counts for peers we requested and for peers whose request we accepted.
 		switch (peer.State)
 		{
 		case PeerConnectionState.Connected:
-			if (connectionStateDictionary[iD] == ConnectionState.RequestedConnection)
+			if (connectionStateDictionary[iD] == ConnectionState.RequestedConnection || connectionStateDictionary[iD] == ConnectionState.AcceptedConnection)
 			{
 				connectionStateDictionary[iD] = ConnectionState.Connected;
 				if (this.OnConnect != null)

@@ -24,9 +24,10 @@ public class UIUserListBoxItem : MonoBehaviour
 		thisTransform = transform;
 		foreach (Transform child in thisTransform)
 		{
-			actionButton = child.GetComponent<Button>();
-			if (actionButton != null)
+			Button button = child.GetComponent<Button>();
+			if (button != null)
             {
+				actionButton = button;
 				VRGazeTarget vrButton = actionButton.GetComponent<VRGazeTarget>();
 				if(vrButton != null)
                 {

@@ -54,14 +54,16 @@ public class VRGazeTargetUI : VRGazeTarget
 
     /// <summary>
     /// Running delay coroutines are not stopped. Because both states are now Inactive, any that
-    /// finish find their expected state gone and do nothing.
+    /// finish find their expected state gone and do nothing. Before Awake (as when the editor
+    /// calls Reset) no origin is stored and the button has not moved, so it stays where it is.
     /// </summary>
     public void Reset()
     {
         DisableToolTip();
         buttonState = ButtonState.Inactive;
         popupState = ButtonState.Inactive;
-        RecessObject();
+        if (uiElement != null)
+            RecessObject();
     }
 
 

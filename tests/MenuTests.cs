@@ -68,10 +68,12 @@ namespace Tests
         }
 
         [Fact]
-        public void HeadsetOffDisablesEveryCanvasAndOnAgainEnablesThem()
+        public void HeadsetOffDisablesEveryCanvasAndOnAgainEnablesThoseItDisabled()
         {
             Scene.Start();
             Canvas[] canvases = Object.FindObjectsOfType<Canvas>();
+            // A canvas already off stays off.
+            canvases[0].enabled = false;
 
             OVRManager.SetVrFocus(false);
             Scene.Run(0.1f);
@@ -79,7 +81,8 @@ namespace Tests
 
             OVRManager.SetVrFocus(true);
             Scene.Run(0.1f);
-            Assert.All(canvases, c => Assert.True(c.enabled));
+            Assert.False(canvases[0].enabled);
+            Assert.All(canvases.Skip(1), c => Assert.True(c.enabled));
         }
 
         // The bot shows for a single-player game, mirrors the head across the table, and hides

@@ -143,9 +143,9 @@ namespace Tests
                 || On(Chess.difficultyButtonObject) || On(((BladeMenuMain)Blade(1)).environmentButtonObject));
             Assert.True(On(Chess.resignButtonObject));
             Assert.True(Until(() => History.player1Name.text + " " + History.player2Name.text == "A B" && b.Saw("names A B")));
-            // Voice: the host starts it to B, B accepts A's request; both mouths play the other.
+            // Voice: the host starts it to B, B accepts A's request and is connected; both mouths play the other.
             Assert.Equal(1002ul, Scene.Find<AvatarManager>().GetMouthObject().GetComponent<VoipAudioSourceHiLevel>().senderID);
-            Assert.True(Until(() => b.Saw("voice 1001")));
+            Assert.True(Until(() => b.Saw("voice 1001") && b.Saw("voice-connected 1001")));
             Assert.True(On(Social.muteSelfButtonObject) && On(Social.muteOpponentButtonObject));
 
             // Each side shows the other's avatar at the other's seat, eased to its head pose.
@@ -238,6 +238,8 @@ namespace Tests
                 return GameObject.Find("Menu_" + button.Replace("Button", "")).GetComponentInChildren<Text>().text;
             };
             Assert.Equal("<b>User Info</b>\nOculus ID: A\nID: 1001\n", open("UserInfoButton"));
+            // Opened twice, it lists each online friend once.
+            open("FriendsListButton");
             open("FriendsListButton");
             UIUserListBoxItem[] items = GameObject.Find("Menu_FriendsList").GetComponentsInChildren<UIUserListBoxItem>();
             Assert.Equal("B", Assert.Single(items).GetComponentInChildren<Text>().text);

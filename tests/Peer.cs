@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Oculus.Platform;
 using UnityEngine;
@@ -48,6 +49,8 @@ namespace Tests
             ChessUI ui = Scene.Find<ChessUI>();
             GameObject mouth = Scene.Find<AvatarManager>().GetMouthObject();
             Transform avatars = GameObject.Find("AvatarRoot").transform;
+            var voip = (OculusVoipManager)typeof(OculusPlatform).GetField("voipManager", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Scene.Find<OculusPlatform>());
+            voip.OnConnect += peer => Say("voice-connected", peer.ID);
 
             var clock = Stopwatch.StartNew();
             while (!Player.HasQuit && clock.Elapsed.TotalSeconds < 30)

@@ -89,6 +89,8 @@ namespace Tests
             Assert.Equal("Skybox_Mountain", Camera.main.GetComponent<Skybox>().material.name);
             MagicTable rpgTable = Array.Find(Room("starshiplounge").gameObject.GetComponentsInChildren<MagicTable>(true), t => t.IsLargeTable());
             Assert.False(rpgTable.gameObject.activeSelf);
+            // The RPG table stands at its spot in the lounge, not at that point of the world.
+            Assert.True(Vector3.Distance(rpgTable.transform.position, Room("starshiplounge").transform.position + new Vector3(-0.1f, 0f, 0.625f)) < 1e-4f);
             Scene.Run(2f);
             Assert.Equal(0f, Camera.main.GetComponent<VRCameraFade>().FadeAlpha);
         }
@@ -107,6 +109,8 @@ namespace Tests
             });
 
             Assert.Contains("Could not set current room to studyroom", log);
+            // Its background still loads, with no room to go in.
+            Assert.DoesNotContain("Exception", log);
             GameRoom room = Scene.Find<GameRoom>();
             Assert.Equal("referenceroom", room.Token);
             Assert.Equal(new Vector3(4f, 0f, 4f), room.transform.position);
