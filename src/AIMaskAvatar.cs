@@ -25,7 +25,7 @@ public class AIMaskAvatar : Avatar
 		p.z = p.z * -1;
 		thisTransform.localPosition = p;
 		
-		Quaternion r = headTargetTransform.localRotation;
+		Quaternion r = headTargetTransform.rotation;
 		// Negating z and w of the rotation gives the mirrored facing that matches the flipped
 		// position.
 		r.z = r.z * -1;
