@@ -262,19 +262,19 @@ public class DLC_BundleData : MonoBehaviour
 		}
 		// Runs in step with the foreach so each instance gets its index in instanceData, which the
 		// lightmap and probe records refer to.
-		int num = -1;
+		int instanceIndex = -1;
 		foreach (InstanceData datum in data.instanceData)
 		{
-			num++;
+			instanceIndex++;
 			// prefabIndex indexes either prefabObjs or inactivePrefabs, depending on active.
 			GameObject original = (datum.active ? prefabObjs[datum.prefabIndex] : inactivePrefabs[datum.prefabIndex]);
-			GameObject gameObject = Object.Instantiate(original, DLC_Pos + datum.position, datum.rotation) as GameObject;
-			instancedObjs.Add(gameObject);
+			GameObject instance = Object.Instantiate(original, DLC_Pos + datum.position, datum.rotation) as GameObject;
+			instancedObjs.Add(instance);
 			if (BundleLightmap && lightmapNew > 0)
 			{
-				ConnectToLightmaps(gameObject, num, lightmapMap);
+				ConnectToLightmaps(instance, instanceIndex, lightmapMap);
 			}
-			DeployReflectionProbe(gameObject, num);
+			DeployReflectionProbe(instance, instanceIndex);
 		}
 		if (BundleSkybox)
 		{
@@ -307,73 +307,72 @@ public class DLC_BundleData : MonoBehaviour
 		lightmapMap = new int[lightmapNew];
 		LightmapData[] lightmaps = LightmapSettings.lightmaps;
 		lightmapCount = lightmaps.Length;
-		int num = 0;
+		int emptySlots = 0;
 		// Counts existing slots with no far map. These are filled first before the array grows.
 		for (int i = 0; i < lightmapCount; i++)
 		{
 			if (lightmaps[i].lightmapFar == null)
 			{
-				num++;
+				emptySlots++;
 			}
 		}
 		// Example: 4 existing slots, one empty, and 3 new pairs. One pair goes into the empty slot
 		// and the array grows to 4 + 2 = 6.
-		int num2 = lightmapCount + ((lightmapNew <= num) ? 0 : (lightmapNew - num));
-		LightmapData[] array = new LightmapData[num2];
-		int j = 0;
-		int num3 = 0;
-		for (; j < num2; j++)
+		int slotCount = lightmapCount + ((lightmapNew <= emptySlots) ? 0 : (lightmapNew - emptySlots));
+		LightmapData[] newLightmaps = new LightmapData[slotCount];
+		int pairIndex = 0;
+		for (int j = 0; j < slotCount; j++)
 		{
 			if (j >= lightmapCount)
 			{
 				LightmapData lightmapData = new LightmapData();
-				lightmapData.lightmapFar = data.lightmaps[num3 * 2];
-				lightmapData.lightmapNear = data.lightmaps[num3 * 2 + 1];
-				array[j] = lightmapData;
+				lightmapData.lightmapFar = data.lightmaps[pairIndex * 2];
+				lightmapData.lightmapNear = data.lightmaps[pairIndex * 2 + 1];
+				newLightmaps[j] = lightmapData;
 				// lightmapMap[k] is the scene slot that received pair k. ConnectToLightmaps reads
 				// it later.
-				lightmapMap[num3] = j;
-				num3++;
+				lightmapMap[pairIndex] = j;
+				pairIndex++;
 			}
-			else if (num3 < lightmapNew && lightmaps[j].lightmapFar == null)
+			else if (pairIndex < lightmapNew && lightmaps[j].lightmapFar == null)
 			{
-				lightmaps[j].lightmapFar = data.lightmaps[num3 * 2];
-				lightmaps[j].lightmapNear = data.lightmaps[num3 * 2 + 1];
-				array[j] = lightmaps[j];
-				lightmapMap[num3] = j;
-				num3++;
+				lightmaps[j].lightmapFar = data.lightmaps[pairIndex * 2];
+				lightmaps[j].lightmapNear = data.lightmaps[pairIndex * 2 + 1];
+				newLightmaps[j] = lightmaps[j];
+				lightmapMap[pairIndex] = j;
+				pairIndex++;
 			}
 			else
 			{
-				array[j] = lightmaps[j];
+				newLightmaps[j] = lightmaps[j];
 			}
 		}
 		// The array must be assigned back, because changes to the copied array alone do not reach
 		// the scene.
-		LightmapSettings.lightmaps = array;
+		LightmapSettings.lightmaps = newLightmaps;
 	}
 
 	private void ConnectToLightmaps(GameObject newObj, int instanceIndex, int[] lightmapMap)
 	{
-		MeshRenderer[] componentsInChildren = newObj.GetComponentsInChildren<MeshRenderer>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		MeshRenderer[] renderers = newObj.GetComponentsInChildren<MeshRenderer>();
+		for (int i = 0; i < renderers.Length; i++)
 		{
-			string text = componentsInChildren[i].gameObject.name;
-			if (text.Contains("(Clone)"))
+			string meshName = renderers[i].gameObject.name;
+			if (meshName.Contains("(Clone)"))
 			{
 				// Strips the 7-character "(Clone)" suffix so the name matches the name stored at
 				// bake time.
-				text = text.Substring(0, text.Length - 7);
+				meshName = meshName.Substring(0, meshName.Length - 7);
 			}
 			foreach (MeshLightData datum in data.meshLights)
 			{
-				if (datum.instanceIndex == instanceIndex && text == datum.meshGoName && !datum.Applied)
+				if (datum.instanceIndex == instanceIndex && meshName == datum.meshGoName && !datum.Applied)
 				{
 					datum.Applied = true;
 					if (datum.lightmapIndex >= 0)
 					{
-						componentsInChildren[i].lightmapScaleOffset = datum.lightmapScaleOffset;
-						componentsInChildren[i].lightmapIndex = lightmapMap[datum.lightmapIndex];
+						renderers[i].lightmapScaleOffset = datum.lightmapScaleOffset;
+						renderers[i].lightmapIndex = lightmapMap[datum.lightmapIndex];
 					}
 					break;
 				}
@@ -383,20 +382,20 @@ public class DLC_BundleData : MonoBehaviour
 
 	private void DeployReflectionProbe(GameObject newObj, int instanceIndex)
 	{
-		ReflectionProbe[] componentsInChildren = newObj.GetComponentsInChildren<ReflectionProbe>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		ReflectionProbe[] probes = newObj.GetComponentsInChildren<ReflectionProbe>();
+		for (int i = 0; i < probes.Length; i++)
 		{
-			string text = componentsInChildren[i].gameObject.name;
-			if (text.Contains("(Clone)"))
+			string probeName = probes[i].gameObject.name;
+			if (probeName.Contains("(Clone)"))
 			{
-				text = text.Substring(0, text.Length - 7);
+				probeName = probeName.Substring(0, probeName.Length - 7);
 			}
 			foreach (ReflectionProbeData reflectionDatum in data.reflectionData)
 			{
-				if (reflectionDatum.instanceIndex == instanceIndex && text == reflectionDatum.probeGoName && !reflectionDatum.Applied)
+				if (reflectionDatum.instanceIndex == instanceIndex && probeName == reflectionDatum.probeGoName && !reflectionDatum.Applied)
 				{
 					reflectionDatum.Applied = true;
-					componentsInChildren[i].bakedTexture = reflectionDatum.bakedTexture;
+					probes[i].bakedTexture = reflectionDatum.bakedTexture;
 					break;
 				}
 			}

@@ -62,9 +62,9 @@ public class DLC_Manager : MonoBehaviour
 	public IEnumerator StartLoadingAssetBundles(List<AssetBundleInfo> bundleInfo, DLC_LoadComplete completionCallback, DLC_LoadComplete completionFullCallback)
 	{
 		int lastBundle = bundleInfo.Count - 1;
-		for (int je = 0; je < bundleInfo.Count; je++)
+		for (int i = 0; i < bundleInfo.Count; i++)
 		{
-			yield return StartCoroutine(LoadAssetBundle(bundleInfo[je], (je != lastBundle) ? completionCallback : completionFullCallback));
+			yield return StartCoroutine(LoadAssetBundle(bundleInfo[i], (i != lastBundle) ? completionCallback : completionFullCallback));
 		}
 	}
 
@@ -95,10 +95,9 @@ public class DLC_Manager : MonoBehaviour
 		{
 			string[] assetNames = newBundle.GetAllAssetNames();
 			GameObject BundlePrefab = null;
-			string[] array = assetNames;
 			// Every asset is loaded. If several assets carry DLC_BundleData, the last one found is
 			// used.
-			foreach (string assetName in array)
+			foreach (string assetName in assetNames)
 			{
 				AssetBundleRequest loadAssetReq = newBundle.LoadAssetAsync(assetName);
 				yield return loadAssetReq;
