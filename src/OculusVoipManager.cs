@@ -66,20 +66,20 @@ public class OculusVoipManager
 
 	private void HandleConnectRequest(Oculus.Platform.Models.NetworkingPeer peer)
 	{
-		ulong iD = peer.ID;
-		if (!connectionStateDictionary.ContainsKey(iD))
+		ulong userID = peer.ID;
+		if (!connectionStateDictionary.ContainsKey(userID))
 		{
-			connectionStateDictionary.Add(iD, ConnectionState.Undefined);
+			connectionStateDictionary.Add(userID, ConnectionState.Undefined);
 		}
 		// Only accepts when no connection is already active or pending for this peer, so a
 		// repeated request does not call Accept twice.
-		if (connectionStateDictionary[iD] != ConnectionState.Connected && connectionStateDictionary[iD] != ConnectionState.RequestedConnection && connectionStateDictionary[iD] != ConnectionState.AcceptedConnection)
+		if (connectionStateDictionary[userID] != ConnectionState.Connected && connectionStateDictionary[userID] != ConnectionState.RequestedConnection && connectionStateDictionary[userID] != ConnectionState.AcceptedConnection)
 		{
-			connectionStateDictionary[iD] = ConnectionState.AcceptedConnection;
+			connectionStateDictionary[userID] = ConnectionState.AcceptedConnection;
 			// Only one sender ID is held, so the latest peer to connect or be accepted replaces
 			// any earlier one.
-			voipAudioSource.senderID = iD;
-			Oculus.Platform.Voip.Accept(iD);
+			voipAudioSource.senderID = userID;
+			Oculus.Platform.Voip.Accept(userID);
 			if (this.OnConnectionStateChanged != null)
 			{
 				this.OnConnectionStateChanged(connectionStateDictionary);
@@ -89,18 +89,18 @@ public class OculusVoipManager
 
 	private void HandleConnectionStateChanged(Oculus.Platform.Models.NetworkingPeer peer)
 	{
-		ulong iD = peer.ID;
-		if (!connectionStateDictionary.ContainsKey(iD))
+		ulong userID = peer.ID;
+		if (!connectionStateDictionary.ContainsKey(userID))
 		{
-			connectionStateDictionary.Add(iD, ConnectionState.Undefined);
+			connectionStateDictionary.Add(userID, ConnectionState.Undefined);
 		}
 		// Connected counts for peers we requested and for peers whose request we accepted.
 		switch (peer.State)
 		{
 		case PeerConnectionState.Connected:
-			if (connectionStateDictionary[iD] == ConnectionState.RequestedConnection || connectionStateDictionary[iD] == ConnectionState.AcceptedConnection)
+			if (connectionStateDictionary[userID] == ConnectionState.RequestedConnection || connectionStateDictionary[userID] == ConnectionState.AcceptedConnection)
 			{
-				connectionStateDictionary[iD] = ConnectionState.Connected;
+				connectionStateDictionary[userID] = ConnectionState.Connected;
 				if (this.OnConnect != null)
 				{
 					this.OnConnect(peer);
@@ -108,14 +108,14 @@ public class OculusVoipManager
 			}
 			break;
 		case PeerConnectionState.Timeout:
-			connectionStateDictionary[iD] = ConnectionState.Timeout;
+			connectionStateDictionary[userID] = ConnectionState.Timeout;
 			if (this.OnTimeout != null)
 			{
 				this.OnTimeout(peer);
 			}
 			break;
 		case PeerConnectionState.Closed:
-			connectionStateDictionary[iD] = ConnectionState.Closed;
+			connectionStateDictionary[userID] = ConnectionState.Closed;
 			if (this.OnDisconnect != null)
 			{
 				this.OnDisconnect(peer);
@@ -166,13 +166,11 @@ public class OculusVoipManager
 
 	public bool IsMicrophoneMuted()
 	{
-		VoipMuteState voipMuteState = Oculus.Platform.Voip.GetSystemVoipMicrophoneMuted();
-		return voipMuteState == VoipMuteState.Muted;
+		return Oculus.Platform.Voip.GetSystemVoipMicrophoneMuted() == VoipMuteState.Muted;
 	}
 
 	public void SetMicrophoneMute(bool value)
 	{
-		VoipMuteState voipMuteState = Oculus.Platform.Voip.GetSystemVoipMicrophoneMuted();
 		if (value)
 		{
 			Oculus.Platform.Voip.SetMicrophoneMuted(VoipMuteState.Muted);
