@@ -37,7 +37,7 @@ public class CardVisual: MonoBehaviour
 		gameObject.SetActive( true );
 	}
 	
-	public void Dectivate()
+	public void Deactivate()
 	{
 		gameObject.SetActive( false );
 	}

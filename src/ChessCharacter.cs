@@ -15,9 +15,9 @@ public class ChessCharacter : ChessPiece
 		base.Activate();
 	}
 
-	public override void Dectivate()
+	public override void Deactivate()
 	{
-		base.Dectivate();
+		base.Deactivate();
 	}
 
 	public override void PickUp()

@@ -20,7 +20,7 @@ public class ChessGUI : GUIModule {
         base.Initialize();
         
         if (matchmakingWaitDialog == null) {
-            Debug.LogError("ChessGUI: matchmakingWiatDialog is not set.");
+            Debug.LogError("ChessGUI: matchmakingWaitDialog is not set.");
         }
         
         if (checkDialog == null) {

@@ -48,7 +48,7 @@ public class ChessPiece : MonoBehaviour
 		gameObject.SetActive(true);
 	}
 
-	public virtual void		Dectivate()
+	public virtual void		Deactivate()
 	{
 		gameObject.SetActive(false);
 	}

@@ -14,7 +14,7 @@ public class ChessUI : MonoBehaviour
 	/// NotSelecting means no gaze selection is accepted, either while the opponent moves or after
 	/// the game ends.
 	/// </summary>
-	private enum SelectonState
+	private enum SelectionState
 	{
 		SelectingFromSquare = 0,
 		SelectingToSquare = 1,
@@ -44,7 +44,7 @@ public class ChessUI : MonoBehaviour
 	private ChessConstants.PieceColor userColor;
 	
 	// State  
-	private SelectonState selectionState;
+	private SelectionState selectionState;
 	/// <summary>
 	/// Square of the piece currently lifted; only meaningful while selectionState is
 	/// SelectingToSquare.
@@ -116,7 +116,7 @@ public class ChessUI : MonoBehaviour
 		if (chessboardUI != null)
 		{
 			chessboardUI.Initialize();
-			chessboardUI.Dectivate();
+			chessboardUI.Deactivate();
 		}
 
 		soundEffectsPlayer = GetComponent<AudioSource>();
@@ -206,7 +206,7 @@ public class ChessUI : MonoBehaviour
 		{
 
 			// While picking a piece, only the user's own pieces can be locked onto by gaze.
-			case SelectonState.SelectingFromSquare:
+			case SelectionState.SelectingFromSquare:
 			{
 				chessboardUI.SetCursorActive(squareOccupiedByPlayer);
 				chessboardGazeTarget.SetGazeEnabled(squareOccupiedByPlayer);
@@ -216,7 +216,7 @@ public class ChessUI : MonoBehaviour
 
 			// While placing, own pieces are blocked except the lifted piece's own square, so
 			// locking onto it again passes a from-equals-to move to validation.
-			case SelectonState.SelectingToSquare:
+			case SelectionState.SelectingToSquare:
 			{
 				chessboardUI.SetCursorActive(!squareOccupiedByPlayer || (square == selectedSquare));
 				chessboardGazeTarget.SetGazeEnabled(!squareOccupiedByPlayer || (square == selectedSquare));
@@ -263,7 +263,7 @@ public class ChessUI : MonoBehaviour
 		switch (selectionState)
 		{
 
-			case SelectonState.SelectingToSquare:
+			case SelectionState.SelectingToSquare:
 			{
 				chessVisualization.PutBackPiece(selectedSquare);
 				HideSelectionHighlight();
@@ -282,7 +282,7 @@ public class ChessUI : MonoBehaviour
 		switch (selectionState)
 		{
 
-			case SelectonState.SelectingFromSquare:
+			case SelectionState.SelectingFromSquare:
 			{
 				if (IsSquareOccupiedByPlayer(squareNumber))
 				{
@@ -295,7 +295,7 @@ public class ChessUI : MonoBehaviour
 				break;
 			}
 
-			case SelectonState.SelectingToSquare:
+			case SelectionState.SelectingToSquare:
 			{
 				Move(selectedSquare, squareNumber, true);
 				break;
@@ -402,7 +402,7 @@ public class ChessUI : MonoBehaviour
 			{
 				// game is over
 				chessVisualization.DisableSelection();
-				selectionState = SelectonState.NotSelecting;
+				selectionState = SelectionState.NotSelecting;
 
 				// The user's winning move is still reported through OnMove so the opponent
 				// receives it.
@@ -478,7 +478,7 @@ public class ChessUI : MonoBehaviour
 	/// </summary>
 	public void TakeBackMove()
 	{
-		if (selectionState == SelectonState.NotSelecting) return;
+		if (selectionState == SelectionState.NotSelecting) return;
 
 		chessGUIModule.HandleMove();
 		TakeBackHalfMove();
@@ -535,7 +535,7 @@ public class ChessUI : MonoBehaviour
 	/// </summary>
 	public void ReplayMove()
 	{
-		if (selectionState == SelectonState.NotSelecting) return;
+		if (selectionState == SelectionState.NotSelecting) return;
 
 		chessGUIModule.HandleMove();
 		ReplayHalfMove();
@@ -580,12 +580,12 @@ public class ChessUI : MonoBehaviour
 
 	public void UserMovesNext()
 	{
-		selectionState = SelectonState.SelectingFromSquare;
+		selectionState = SelectionState.SelectingFromSquare;
 		chessVisualization.SetBoardSelection(true);
 	}
 	public void UserSelectedPiece()
 	{
-		selectionState = SelectonState.SelectingToSquare;
+		selectionState = SelectionState.SelectingToSquare;
 	}
 	public void UserDeselectedPiece()
 	{
@@ -594,7 +594,7 @@ public class ChessUI : MonoBehaviour
 	public void OpponentMovesNext()
 	{
 		chessVisualization.DisableSelection();
-		selectionState = SelectonState.NotSelecting;
+		selectionState = SelectionState.NotSelecting;
 	}
 	
 	#region Event Handlers  

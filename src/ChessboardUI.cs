@@ -102,7 +102,7 @@ public class ChessboardUI : MonoBehaviour
 		SetLastMoveHighlightsActive(true);
 	}
 
-	public void Dectivate()
+	public void Deactivate()
 	{
 		gameObject.SetActive(false);
 

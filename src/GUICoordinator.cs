@@ -13,13 +13,13 @@ public class GUICoordinator : MonoBehaviour {
     /// </summary>
     private List<GUIWindow> focusedWindow;
 
-    private List<GUIModule> registedModules;
+    private List<GUIModule> registeredModules;
 
     /// <summary>
     /// Must run before any RegisterModule call, because the lists are created here.
     /// </summary>
     public void Initialize() {
-        this.registedModules = new List<GUIModule>();
+        this.registeredModules = new List<GUIModule>();
         this.focusedWindow = new List<GUIWindow>();
     }
 
@@ -29,7 +29,7 @@ public class GUICoordinator : MonoBehaviour {
     public void RegisterModule(GUIModule module) {
         module.OnTakeFocus += this.TakeFocus;
         module.OnReturnFocus += this.ReturnFocus;
-        this.registedModules.Add(module);
+        this.registeredModules.Add(module);
     }
 
     /// <summary>
@@ -38,7 +38,7 @@ public class GUICoordinator : MonoBehaviour {
     public void UnregisterMenu(GUIModule module) {
         module.OnTakeFocus -= this.TakeFocus;
         module.OnReturnFocus -= this.ReturnFocus;
-        this.registedModules.Remove(module);
+        this.registeredModules.Remove(module);
     }
 
     public void ActivateModule(GUIModule module) {
@@ -55,8 +55,8 @@ public class GUICoordinator : MonoBehaviour {
     /// </summary>
     public void TakeFocus(GUIWindow window) {
         this.focusedWindow.Add(window);
-        for (int i = 0; i < registedModules.Count; ++i) {
-            registedModules[i].LoseFocus(window);
+        for (int i = 0; i < registeredModules.Count; ++i) {
+            registeredModules[i].LoseFocus(window);
         }
     }
 
@@ -68,14 +68,14 @@ public class GUICoordinator : MonoBehaviour {
         // With no modal left, all windows get focus back. Otherwise the most recent remaining
         // modal keeps it.
         if (this.focusedWindow.Count == 0) {
-            for (int i = 0; i < registedModules.Count; ++i) {
-                registedModules[i].GainFocus();
+            for (int i = 0; i < registeredModules.Count; ++i) {
+                registeredModules[i].GainFocus();
             }
         }
         else {
             GUIWindow currentFocusWindow = this.focusedWindow[this.focusedWindow.Count - 1];
-            for (int i = 0; i < registedModules.Count; ++i) {
-                registedModules[i].LoseFocus(currentFocusWindow);
+            for (int i = 0; i < registeredModules.Count; ++i) {
+                registeredModules[i].LoseFocus(currentFocusWindow);
             }
         }
     }

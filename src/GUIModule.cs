@@ -8,21 +8,21 @@ public class GUIModule : MonoBehaviour {
 
     private bool hasFocus = false;
 
-    private List<GUIWindow> registedWindows;
+    private List<GUIWindow> registeredWindows;
 
     private Main main;
     private GameUI[] hiddenUIList;
     private Canvas[] activeCanvases;
 
     /// <summary>
-    /// Windows are registered only when a coordinator exists. Without one, registedWindows stays
+    /// Windows are registered only when a coordinator exists. Without one, registeredWindows stays
     /// null.
     /// </summary>
     public virtual void Initialize() {
         GUICoordinator uiCoordinator = UnityEngine.Object.FindObjectOfType<GUICoordinator>();
         if (uiCoordinator != null) {
             uiCoordinator.RegisterModule(this);
-            registedWindows = new List<GUIWindow>();
+            registeredWindows = new List<GUIWindow>();
             // Only windows on active children are found, so windows under inactive objects are
             // never initialized or registered.
             GUIWindow[] windowChild = this.GetComponentsInChildren<GUIWindow>();
@@ -64,12 +64,12 @@ public class GUIModule : MonoBehaviour {
         gameObject.SetActive(true);
         // All windows are activated first. Active modals are then shown again in a second pass, so
         // they take focus after every other window is ready.
-        for (int i = 0; i < this.registedWindows.Count; ++i) {
-            this.registedWindows[i].Activate();
+        for (int i = 0; i < this.registeredWindows.Count; ++i) {
+            this.registeredWindows[i].Activate();
         }
 
-        for (int i = 0; i < this.registedWindows.Count; ++i) {
-            ModalWindow modal = this.registedWindows[i] as ModalWindow;
+        for (int i = 0; i < this.registeredWindows.Count; ++i) {
+            ModalWindow modal = this.registeredWindows[i] as ModalWindow;
             if (modal != null && modal.gameObject.activeInHierarchy) {
                 modal.Show();
             }
@@ -79,8 +79,8 @@ public class GUIModule : MonoBehaviour {
     public void Deactivate() {
         // The module's object is deactivated before its windows are notified.
         gameObject.SetActive(false);
-        for (int i = 0; i < this.registedWindows.Count; ++i) {
-            this.registedWindows[i].Deactivate();
+        for (int i = 0; i < this.registeredWindows.Count; ++i) {
+            this.registeredWindows[i].Deactivate();
         }
     }
 
@@ -91,7 +91,7 @@ public class GUIModule : MonoBehaviour {
             modalMenu.OnReturnFocus += this.ReturnFocus;
         }
 
-        this.registedWindows.Add(menu);
+        this.registeredWindows.Add(menu);
     }
 
     public void UnregisterWindow(GUIWindow menu) {
@@ -101,7 +101,7 @@ public class GUIModule : MonoBehaviour {
             modalMenu.OnReturnFocus -= this.ReturnFocus;
         }
 
-        this.registedWindows.Remove(menu);
+        this.registeredWindows.Remove(menu);
     }
 
     /// <summary>
@@ -121,16 +121,16 @@ public class GUIModule : MonoBehaviour {
     }
 
     public void GainFocus() {
-        for (int i = 0; i < this.registedWindows.Count; ++i) {
-            this.registedWindows[i].GainFocus();
+        for (int i = 0; i < this.registeredWindows.Count; ++i) {
+            this.registeredWindows[i].GainFocus();
         }
     }
 
     public void LoseFocus(GUIWindow focusWindow) {
-        for (int i = 0; i < this.registedWindows.Count; ++i) {
+        for (int i = 0; i < this.registeredWindows.Count; ++i) {
             // The window holding focus keeps it. Every other window loses it.
-            if (this.registedWindows[i] != focusWindow) {
-                this.registedWindows[i].LoseFocus();
+            if (this.registeredWindows[i] != focusWindow) {
+                this.registeredWindows[i].LoseFocus();
             }
         }
     }

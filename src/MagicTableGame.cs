@@ -80,17 +80,17 @@ public class MagicTableGame : MonoBehaviour {
     /**
      * Register/Unregister delegate callbacks
      */
-    public void RegisterCallbackMultiplayerGameStarted(System.Action<bool> callbackFuntion) {
-        OnMultiplayerGameStarted += callbackFuntion;
+    public void RegisterCallbackMultiplayerGameStarted(System.Action<bool> callbackFunction) {
+        OnMultiplayerGameStarted += callbackFunction;
     }
-    public void RegisterCallbackMultiplayerGameEnded(System.Action callbackFuntion) {
-        OnMultiplayerGameEnded += callbackFuntion;
+    public void RegisterCallbackMultiplayerGameEnded(System.Action callbackFunction) {
+        OnMultiplayerGameEnded += callbackFunction;
     }
-    public void RegisterCallbackSingleplayerGameStarted(System.Action callbackFuntion) {
-        OnSingleplayerGameStarted += callbackFuntion;
+    public void RegisterCallbackSingleplayerGameStarted(System.Action callbackFunction) {
+        OnSingleplayerGameStarted += callbackFunction;
     }
-    public void RegisterCallbackSingleplayerGameEnded(System.Action callbackFuntion) {
-        OnSingleplayerGameEnded += callbackFuntion;
+    public void RegisterCallbackSingleplayerGameEnded(System.Action callbackFunction) {
+        OnSingleplayerGameEnded += callbackFunction;
     }
     public void RegisterCallbackDisconnectFromUser(System.Action<ulong> callbackFunction) {
         OnDisconnectFromUser += callbackFunction;
@@ -99,17 +99,17 @@ public class MagicTableGame : MonoBehaviour {
         OnGameReset += callbackFunction;
     }
 
-    public void UnregisterCallbackMultiplayerGameStarted(System.Action<bool> callbackFuntion) {
-        OnMultiplayerGameStarted -= callbackFuntion;
+    public void UnregisterCallbackMultiplayerGameStarted(System.Action<bool> callbackFunction) {
+        OnMultiplayerGameStarted -= callbackFunction;
     }
-    public void UnregisterCallbackMultiplayerGameEnded(System.Action callbackFuntion) {
-        OnMultiplayerGameEnded -= callbackFuntion;
+    public void UnregisterCallbackMultiplayerGameEnded(System.Action callbackFunction) {
+        OnMultiplayerGameEnded -= callbackFunction;
     }
-    public void UnregisterCallbackSingleplayerGameStarted(System.Action callbackFuntion) {
-        OnSingleplayerGameStarted -= callbackFuntion;
+    public void UnregisterCallbackSingleplayerGameStarted(System.Action callbackFunction) {
+        OnSingleplayerGameStarted -= callbackFunction;
     }
-    public void UnregisterCallbackSingleplayerGameEnded(System.Action callbackFuntion) {
-        OnSingleplayerGameEnded -= callbackFuntion;
+    public void UnregisterCallbackSingleplayerGameEnded(System.Action callbackFunction) {
+        OnSingleplayerGameEnded -= callbackFunction;
     }
     public void UnregisterCallbackDisconnectFromUser(System.Action<ulong> callbackFunction) {
         OnDisconnectFromUser -= callbackFunction;

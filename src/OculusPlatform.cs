@@ -446,7 +446,7 @@ public class OculusRoomManager
     private UInt64 otherUserID;
 
     // Room State
-    private enum RooomState
+    private enum RoomState
     {
         Unknown,
         RequestedRoom,

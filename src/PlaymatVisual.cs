@@ -20,7 +20,7 @@ public class PlaymatVisual: MonoBehaviour
 		gameObject.SetActive( true );
 	}
 	
-	public void Dectivate()
+	public void Deactivate()
 	{
 		gameObject.SetActive( false );
 	}
