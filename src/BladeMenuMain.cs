@@ -152,8 +152,8 @@ public class BladeMenuMain : GUIWindow
 
 	public void OnArtTogglePressed()
 	{
-        int room = mainApplication.DisplayNextPictureSet();
-        PlayerPrefs.SetInt("Platform_Setting_RoomArtIndex", room);
+        int pictureSetIndex = mainApplication.DisplayNextPictureSet();
+        PlayerPrefs.SetInt("Platform_Setting_RoomArtIndex", pictureSetIndex);
 	}
 
 	public void OnViewHeightButtonPressed()

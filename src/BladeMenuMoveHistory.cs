@@ -178,7 +178,7 @@ public class BladeMenuMoveHistory: GUIWindow {
 			moveHistory[moveHistory.Count - 1].UnHighlight();
 		}
 
-		GameObject moveUI = Instantiate(moveUIPrefab) as GameObject;
+		GameObject moveUI = Instantiate(moveUIPrefab);
 		Text moveText = moveUI.GetComponentInChildren<Text>();
 		moveText.text = moveInfo.formattedMove;
 		// worldPositionStays false keeps the prefab's local layout under the panel instead of

@@ -118,10 +118,10 @@ public class ChessSimulation : MonoBehaviour
     public int SwapRanks(int squareIndex)
     {
         // Flips the upper three bits and keeps the low three: 0 becomes 56 and 63 becomes 7.
-        int file = squareIndex >> 3;
-        int rank = squareIndex & 7;
-        int othPawnsRow = 7 - file;
-        return ((othPawnsRow << 3) | rank);
+        int rank = squareIndex >> 3;
+        int file = squareIndex & 7;
+        int swappedRank = 7 - rank;
+        return ((swappedRank << 3) | file);
     }
 
     public cgSimpleMove ValidateMove(int fromSquare, int toSquare, bool whiteMovesNext)

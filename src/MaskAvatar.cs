@@ -28,15 +28,15 @@ public class MaskAvatar : Avatar {
         if (AiAvatar)
         {
             thisTransform.localPosition = headTargetTransform.position;
-            Vector3 gymPosition = thisTransform.localPosition;
+            Vector3 mirroredPosition = thisTransform.localPosition;
             // Negating z of the position and z and w of the rotation mirrors the target pose into
             // the facing side.
-            gymPosition.z *= -1;
-            thisTransform.localPosition = gymPosition;
-            Quaternion gymQuatenion = headTargetTransform.rotation;
-            gymQuatenion.z *= -1;
-            gymQuatenion.w *= -1;
-            thisTransform.localRotation = gymQuatenion;
+            mirroredPosition.z *= -1;
+            thisTransform.localPosition = mirroredPosition;
+            Quaternion mirroredRotation = headTargetTransform.rotation;
+            mirroredRotation.z *= -1;
+            mirroredRotation.w *= -1;
+            thisTransform.localRotation = mirroredRotation;
 
             for (int i = 0; i < eyes.Length; i++)
             {
@@ -46,13 +46,13 @@ public class MaskAvatar : Avatar {
         else
         {
             thisTransform.localPosition = headTargetTransform.position;
-            Vector3 gymPosition = thisTransform.localPosition;
-            gymPosition.z *= -1;
-            thisTransform.localPosition = gymPosition;
-            Quaternion gymQuatenion = headTargetTransform.localRotation;
+            Vector3 mirroredPosition = thisTransform.localPosition;
+            mirroredPosition.z *= -1;
+            thisTransform.localPosition = mirroredPosition;
+            Quaternion mirroredRotation = headTargetTransform.localRotation;
             // Only w is negated here, unlike the branch above, which also negates z.
-            gymQuatenion.w *= -1;
-            thisTransform.localRotation = gymQuatenion;
+            mirroredRotation.w *= -1;
+            thisTransform.localRotation = mirroredRotation;
         }
     }
 
