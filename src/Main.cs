@@ -562,24 +562,24 @@ public class Main : MonoBehaviour
 			BundleLoaded(bundleInfo, success, loadedObjects);
 
 			GameRoom starshipRoom;
-			bool success2 = roomDictionary.TryGetValue("starshiplounge", out starshipRoom);
-			if (success2)
+			bool roomFound = roomDictionary.TryGetValue("starshiplounge", out starshipRoom);
+			if (roomFound)
 			{
 				starshipRoom.InstantiateRPGTable(RPGTablePrefab);
 			}
 
 			GameRoom room;
-			success2 = roomDictionary.TryGetValue("studyroom", out room);
+			roomFound = roomDictionary.TryGetValue("studyroom", out room);
 			// Falls back to the reference room if the study room is missing.
-			if (!success2)
+			if (!roomFound)
 			{
 				UnityEngine.Debug.LogError("Could not set current room to studyroom.");
-				success2 = roomDictionary.TryGetValue("referenceroom", out room);
+				roomFound = roomDictionary.TryGetValue("referenceroom", out room);
 			}
 
 
 
-			if (success2)
+			if (roomFound)
 			{
 				currentRoom = room;
 				currentRoom.Activate();
